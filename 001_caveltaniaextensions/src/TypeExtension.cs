@@ -1,0 +1,54 @@
+#nullable enable
+
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+namespace ca.veltania.extensions
+{
+	public static class TypeExtension
+	{
+		public static string CompactName(this Type type)
+		{
+			string compactName;
+			if (type.IsArray)
+			{
+				// Recursion handles nested arrays: int[][] gives "Int32[][]".
+				compactName = string.Format("{0}[]", CompactName(type.GetElementType()));
+			}
+			else if (type.IsGenericType)
+			{
+				StringBuilder compactNameBuilder = new StringBuilder();
+				// Removes the backtick arity suffix: "Dictionary`2" becomes "Dictionary".
+				compactNameBuilder.Append(type.Name, 0, type.Name.IndexOf('`'));
+				compactNameBuilder.Append('<');
+				// Arguments use plain Name, so nested generics keep their backtick form, e.g.
+				// "List<List`1>".
+				compactNameBuilder.Append(string.Join(", ", type.GetGenericArguments().Select(x => x.Name)));
+				compactNameBuilder.Append('>');
+				compactName = compactNameBuilder.ToString();
+			}
+			else
+			{
+				compactName = type.Name;
+			}
+			return compactName;
+		}
+
+		public static IEnumerable<Tuple<string, int>> GetEnumNameValuePairs(this Type enumType)
+		{
+			// The cast to int[] only works for enums whose underlying type is int.
+			return Array.ConvertAll((int[])enumType.GetEnumValues(),
+			   value => Tuple.Create(Enum.GetName(enumType, value) , (int) value));
+		}
+
+		public static IEnumerable<T>? GetEnumValues<T>(this Type enumType)
+		{
+			// Returns null when T is not the given enum type itself.
+			if (enumType != typeof(T))
+				return null;
+			return enumType.GetEnumValues() as T[];
+		}
+	}
+}
