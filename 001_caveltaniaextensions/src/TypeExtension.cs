@@ -23,9 +23,8 @@ namespace ca.veltania.extensions
 				// Removes the backtick arity suffix: "Dictionary`2" becomes "Dictionary".
 				compactNameBuilder.Append(type.Name, 0, type.Name.IndexOf('`'));
 				compactNameBuilder.Append('<');
-				// Arguments use plain Name, so nested generics keep their backtick form, e.g.
-				// "List<List`1>".
-				compactNameBuilder.Append(string.Join(", ", type.GetGenericArguments().Select(x => x.Name)));
+				// Arguments recurse, so nested generics read e.g. "List<List<Int32>>".
+				compactNameBuilder.Append(string.Join(", ", type.GetGenericArguments().Select(x => x.CompactName())));
 				compactNameBuilder.Append('>');
 				compactName = compactNameBuilder.ToString();
 			}

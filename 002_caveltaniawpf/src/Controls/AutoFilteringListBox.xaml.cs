@@ -145,10 +145,10 @@ namespace ca.veltania.wpf.Controls
          // Text that is empty or only spaces shows the whole unfiltered list.
          if (searchText.Length > 0 && textPieces != null && textPieces.Length > 0)
          {
-            // Every piece must appear somewhere in DisplayText, in any order, so "ab cd" matches
+            // Every piece must appear somewhere in LabelText, in any order, so "ab cd" matches
             // "cd ab". IndexOf with a string argument compares case-sensitively using the current
             // culture. FindAll returns a new list and leaves UnfilteredItems unchanged.
-            var filteredList = UnfilteredItems.FindAll(item => textPieces.All(piece => item.DisplayText.IndexOf(piece) >= 0));
+            var filteredList = UnfilteredItems.FindAll(item => textPieces.All(piece => item.LabelText.IndexOf(piece) >= 0));
             var filteredCount = filteredList.Count();
 
             // ItemsCountText is a format string. {0} gets the count, and {1} gets "s" only when

@@ -43,6 +43,7 @@ public partial class NumericUpDown : UserControl
     public NumericUpDown()
     {
         this.InitializeComponent();
+        this.ValueTextBox.Text = this.Value.ToString();
     }
     #endregion
 
@@ -232,6 +233,7 @@ public partial class NumericUpDown : UserControl
     private static void UpdateValueOnPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
     {
         var nud = sender as NumericUpDown;
+        nud.ValueTextBox.Text = nud.Value.ToString();
         var newargs = new RoutedEventArgs(ValueChangedEvent);
         nud.RaiseEvent(newargs);
     }

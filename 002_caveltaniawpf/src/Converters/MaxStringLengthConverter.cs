@@ -39,12 +39,12 @@ namespace ca.veltania.wpf.Converters
 
             String s = value as String;
 
-            // The kept prefix has MaxLength - 1 - TrailingString.Length characters, so the result
-            // is one shorter than MaxLength. For example, MaxLength 10 with "..." keeps 6
-            // characters plus "...", giving 9. TrailingString must be set, and MaxLength must
-            // exceed its length plus one, or Substring throws.
+            // The kept prefix has MaxLength - TrailingString.Length characters, so the result is
+            // MaxLength long. For example, MaxLength 10 with "..." keeps 7 characters plus "...".
+            // TrailingString must be set, and MaxLength must be at least its length, or Substring
+            // throws.
             if (s.Length > MaxLength)
-                return String.Format("{0}{1}", s.Substring(0, MaxLength - 1 - TrailingString.Length), TrailingString);
+                return String.Format("{0}{1}", s.Substring(0, MaxLength - TrailingString.Length), TrailingString);
 
             return s;
         }

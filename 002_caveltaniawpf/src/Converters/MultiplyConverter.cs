@@ -26,7 +26,7 @@ namespace ca.veltania.wpf.Converters
                 return 0.0;
 
             if (targetType != typeof(Double))
-                throw new Exception(String.Format("The {0} does nto support the target type {1}", GetType().FullName));
+                throw new Exception(String.Format("The {0} does nto support the target type {1}", GetType().FullName, targetType.FullName));
 
             Double result = 1;
 

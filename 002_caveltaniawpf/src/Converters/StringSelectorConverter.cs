@@ -23,7 +23,7 @@ namespace ca.veltania.wpf.Converters
                 throw new Exception(String.Format("The {0} does not support the value type as its not an instance of {1}", GetType().FullName, typeof(Boolean)));
 
             if (parameter == null || !(parameter is String))
-                throw new Exception(String.Format("The {0} requires parameter in format {1}", GetType().FullName));
+                throw new Exception(String.Format("The {0} requires parameter in format {1}", GetType().FullName, "<valueIfTrue>:<valueIfFalse>"));
 
             bool boolValue = (bool)value;
             string paramString = parameter as string;

@@ -73,10 +73,8 @@ public partial class AutoCompleteTextBox : UserControl
 
         // Suggestions need at least three characters of untrimmed text, so "ab" shows none while
         // "ab " passes the length test.
-        if (textBox.Text != null && textBox.Text.Length > 2 && words != null && words.Length > 0)
+        if (textBox.Text != null && textBox.Text.Length > 2 && words != null && words.Length > 0 && SuggestionItems != null)
         {
-            // SuggestionItems has no default, so typing three characters before it is bound throws
-            // NullReferenceException.
             var suggestions = SuggestionItems.FindAll(
                 gameName => words.All(w => gameName.ToLower().Contains(w.ToLower()))
             ).Take(MaxSuggestionsCount);

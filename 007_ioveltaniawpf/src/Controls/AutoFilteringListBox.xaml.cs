@@ -63,12 +63,7 @@ public partial class AutoFilteringListBox : UserControl
         set { SetValue(UnfilteredItemsProperty, value); }
     }
 
-    /// <summary>
-    /// Registered under the name "MaximumShownItems", which differs from the CLR property name; a
-    /// binding to "MaximumShownItemCount" in XAML goes through the wrapper, not the registered
-    /// name.
-    /// </summary>
-    public static DependencyProperty MaximumShownItemCountProperty = DependencyProperty.Register("MaximumShownItems", typeof(int?), typeof(AutoFilteringListBox));
+    public static DependencyProperty MaximumShownItemCountProperty = DependencyProperty.Register("MaximumShownItemCount", typeof(int?), typeof(AutoFilteringListBox));
     public int? MaximumShownItemCount
     {
         get { return (int?)GetValue(MaximumShownItemCountProperty); }

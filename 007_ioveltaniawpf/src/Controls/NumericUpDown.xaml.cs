@@ -112,6 +112,7 @@ namespace io.veltania.wpf.Controls {
             DependencyPropertyChangedEventArgs e)
         {
             NumericUpDown thisCtrl = target as NumericUpDown;
+            thisCtrl.TextBoxValue.Text = thisCtrl.Value.ToString();
 
             RoutedEventArgs args = new RoutedEventArgs(ValueChangedEvent);
 
@@ -239,6 +240,7 @@ namespace io.veltania.wpf.Controls {
         public NumericUpDown()
         {
             InitializeComponent();
+            TextBoxValue.Text = Value.ToString();
         }
 
         #region UI Events

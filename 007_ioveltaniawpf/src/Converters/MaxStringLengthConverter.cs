@@ -22,11 +22,11 @@ namespace io.veltania.wpf.Converters
             // Null or non-string input throws instead of passing through.
             if (val != null)
             {
-                // Result is MaxLength - 1 characters long: MaxLength 10 with "..." keeps 6
-                // characters plus "...", giving 9. TrailingString must be set, and MaxLength must
-                // exceed its length, or Substring throws.
+                // Result is MaxLength characters long: MaxLength 10 with "..." keeps 7
+                // characters plus "...". TrailingString must be set, and MaxLength must be at
+                // least its length, or Substring throws.
                 if (val.Length > MaxLength)
-                    return String.Format("{0}{1}", val.Substring(0, MaxLength - 1 - TrailingString.Length), TrailingString);
+                    return String.Format("{0}{1}", val.Substring(0, MaxLength - TrailingString.Length), TrailingString);
                 else
                     return val;
             }

@@ -1,0 +1,9 @@
+namespace io.veltania.math.Graph.Directed
+{
+	/// <summary>
+	/// Base of the object graphs.
+	/// </summary>
+	public abstract class ObjectGraph<T>
+	{
+	}
+}
