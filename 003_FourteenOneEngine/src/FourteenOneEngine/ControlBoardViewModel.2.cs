@@ -15,6 +15,8 @@ using ca.veltania.DataAdapterServices;
 using ca.veltania.persistence;
 using System.Reflection;
 using ca.veltania.exception;
+using Scoreboard.App;
+using io.veltania.wpf.Commands;
 
 namespace FourteenOneEngine
 {
@@ -193,7 +195,7 @@ namespace FourteenOneEngine
     /// The setter is private and raises no notification. The collection is created once in the
     /// constructor and must be changed in place, because replacing it would not reach any binding.
     /// </summary>
-    public ObservableCollection<StatsEnum> StatsToShow { get; private set; }
+    public ObservableCollection<PlayerStatistic> StatsToShow { get; private set; }
 
 
     /// <summary>
@@ -893,7 +895,7 @@ namespace FourteenOneEngine
         StopObservingRemoteMatchCmd = new RelayCommand(StopObservingRemoteMatchCmdExecute, StopObservingRemoteMatchCmdCanExecute);
 
         // This must exist before UpdateStatsShowing is called on the next line.
-        StatsToShow = new ObservableCollection<StatsEnum>();
+        StatsToShow = new ObservableCollection<PlayerStatistic>();
         UpdateStatsShowing();
 
         // Each pair holds a label and a style key. The list keeps the order in which the pairs are

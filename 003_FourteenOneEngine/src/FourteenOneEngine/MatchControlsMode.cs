@@ -1,0 +1,9 @@
+namespace FourteenOneEngine
+{
+    public enum MatchControlsMode
+    {
+        Full,
+        RackByRack,
+        ByInnings
+    }
+}

@@ -1,0 +1,8 @@
+namespace FourteenOneEngine
+{
+    public enum PlayerPositionTag
+    {
+        ONE,
+        TWO
+    }
+}

@@ -1,0 +1,11 @@
+namespace FourteenOneEngine.Serialization
+{
+    public enum LoadingResult
+    {
+        OK,
+        NoHistory,
+        DirectoryNotFound,
+        NoPermission,
+        ErrorDeserializing
+    }
+}

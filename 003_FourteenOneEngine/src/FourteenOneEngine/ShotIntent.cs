@@ -1,0 +1,9 @@
+namespace FourteenOneEngine
+{
+    public enum ShotIntent
+    {
+        Make,
+        Safe,
+        TakeFoul
+    }
+}
