@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using FourteenOneEngine.ScoreBoards;
-using FourteenOneEngine.Control;
 
 namespace FourteenOneEngine
 {

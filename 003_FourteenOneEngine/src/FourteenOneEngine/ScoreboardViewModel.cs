@@ -1,4 +1,3 @@
-using FourteenOneEngine.Control;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -11,6 +10,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using System.Windows.Media;
+using io.veltania.wpf.Commands;
 
 namespace FourteenOneEngine {
     /// <summary>
@@ -374,6 +374,9 @@ namespace FourteenOneEngine {
 		_scoreboardWindow = (Window) Activator.CreateInstance(typeToRemove);
 		// Bindings on the board read match data from the control board view model.
 		_scoreboardWindow.DataContext = _controlBoardVm;
+		((IScoreboard) _scoreboardWindow).ScreenshotUpdateRequested += TakeScreenshotIfEnabled;
+		// A board closed by its own window is dropped, so it is neither saved nor screenshot.
+		_scoreboardWindow.Closed += (sender, e) => { if (_scoreboardWindow == sender) _scoreboardWindow = null; };
 		if (top != null)
 		    _scoreboardWindow.Top = (double) top;
 		if (left != null)

@@ -5,16 +5,16 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using FourteenOneEngine;
 
-namespace Scoreboard.App
+namespace FourteenOneEngine.ScoreBoards
 {
 	/// <summary>
-	/// Interaction logic for CompactScoreboardWindow.xaml
+	/// Interaction logic for LineBare.xaml
 	/// </summary>
-	[Scoreboard( ast = ScoreboardType.LiveScoring, ass = "LB" )]
-	public sealed partial class CompactScoreboardWindow : Window, IScoreboard
+	[ScoreboardClass(BoardType = ScoreboardType.LiveScoring, Identifier = "LB")]
+	public sealed partial class LineBare : Window, IScoreboard
 	{
 
-		public CompactScoreboardWindow()
+		public LineBare()
 		{
 
 			InitializeComponent();
