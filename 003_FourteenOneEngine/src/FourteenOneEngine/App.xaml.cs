@@ -4,7 +4,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
-using FourteenOneEngine.Messaging.Messages;
 
 namespace FourteenOneEngine
 {

@@ -10,11 +10,9 @@ using FourteenOneEngine.Resources;
 using Microsoft.Win32;
 using ColorPickerWPF;
 using FourteenOneEngine.Serialization;
+using FourteenOneEngine.Util;
 using ca.veltania.wpf.Controls;
-using ca.veltania.DataAdapterServices;
-using ca.veltania.persistence;
 using System.Reflection;
-using ca.veltania.exception;
 using Scoreboard.App;
 using io.veltania.wpf.Commands;
 
@@ -356,7 +354,8 @@ namespace FourteenOneEngine
     }
 
     /// <summary>
-    /// This is accepted unchecked. Zero and negative values are stored as given.
+    /// Seconds, which are compared with CurrentShotTimer. This is accepted unchecked. Zero and
+    /// negative values are stored as given.
     /// </summary>
     public long ShowShotTimerThreshold
     {
@@ -847,6 +846,7 @@ namespace FourteenOneEngine
         Makes2BallsCmd = new RelayCommand(Makes2BallsCmdExecute, Makes2BallsCmdCanExecute);
         Makes3BallsCmd = new RelayCommand(Makes3BallsCmdExecute, Makes3BallsCmdCanExecute);
         Makes4BallsCmd = new RelayCommand(Makes4BallsCmdExecute, Makes4BallsCmdCanExecute);
+        Makes5BallsCmd = new RelayCommand(Makes5BallsCmdExecute, Makes5BallsCmdCanExecute);
         NoBallCmd = new RelayCommand(LegalShotNoBallCmdExecute, LegalShotNoBallCmdCanExecute);
         FoulCmd = new RelayCommand(FoulCmdExecute, FoulCmdCanExecute);
         LegalSafeCmd = new RelayCommand(LegalSafeCmdExecute, LegalSafeCmdCanExecute);
@@ -880,6 +880,12 @@ namespace FourteenOneEngine
         SwitchToFullInputModeCmd = new RelayCommand(SwitchToFullInputModeCmdExecute);
         SwitchToByInningsInputModeCmd = new RelayCommand(SwitchToByInningsInputModeCmdExecute);
         SwitchToRackByRackInputModeCmd = new RelayCommand(SwitchToRackByRackInputModeCmdExecute);
+        BallsCountInputCmd = new RelayCommand<int>(BallsCountInputCmdExecute);
+        BallsCountEraseInputCmd = new RelayCommand<int>(BallsCountEraseInputCmdExecute);
+        P1FoulInputCmd = new RelayCommand<int>(P1FoulInputCmdExecute);
+        P2FoulInputCmd = new RelayCommand<int>(P2FoulInputCmdExecute);
+        CommitRackInputCmd = new RelayCommand(CommitRackInputCmdExecute, CommitRackInputCmdCanExecute);
+        ResetRackInputCmd = new RelayCommand(ResetRackInputCmdExecute);
         SaveMatchCmd = new RelayCommand(SaveMatchCmdExecute);
         LoadMatchCmd = new RelayCommand(LoadMatchCmdExecute, LoadMatchCmdCanExecute);
         ExportAllMatchDataToClipboardCmd = new RelayCommand(ExportAllMatchDataToClipboardCmdExecute);

@@ -215,7 +215,7 @@ namespace FourteenOneEngine
                 }
             }
 
-            ProcessAfterAction();
+            ProcessAfterAction(preserveRedoStack: true);
             // Reset after ProcessAfterAction, which sets it, because the restored state has just
             // come from disk.
             HasUnsavedMatchData = false;
@@ -322,7 +322,7 @@ namespace FourteenOneEngine
             }
 
             RestoreMatchStateObject(match);
-            ProcessAfterAction();
+            ProcessAfterAction(preserveRedoStack: true);
             // Reset after ProcessAfterAction, which sets it, because the match now matches the
             // file.
             HasUnsavedMatchData = false;

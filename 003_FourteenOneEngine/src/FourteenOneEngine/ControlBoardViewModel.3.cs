@@ -5,25 +5,15 @@ using System.Collections.Generic;
 using System.Linq;
 using ca.veltania.extensions;
 using ca.veltania.wpf;
-using ca.veltania.wpf.data;
-using ca.veltania.wpf.mvvm;
 using Microsoft.Win32;
 using System.Text;
 using System.Reflection;
-using FourteenOneEngine.Observability;
-using FourteenOneEngine.Scoreboards;
-using FourteenOneEngine.Notifications;
 using FourteenOneEngine.Serialization;
-using FourteenOneEngine.Api;
 using System.Windows.Controls;
-using FourteenOneEngine.Exports;
-using FourteenOneEngine.Lans;
 using System.Runtime.CompilerServices;
 using System.Threading;
-using FourteenOneEngine.Api.Dto;
-using FourteenOneEngine.Api.Settings;
 using FourteenOneEngine.Resources;
-using FourteenOneEngine.Views;
+using Scoreboard.App;
 
 namespace FourteenOneEngine
 {
@@ -44,16 +34,17 @@ namespace FourteenOneEngine
 
             // Screenshots are skipped when stepping through history, and peers get the state only
             // after it has been processed.
-            ProcessAfterAction(suppressScreenshotCapture: true);
+            ProcessAfterAction(preserveRedoStack: true, suppressScreenshotCapture: true);
             SendMatchState();
         }
 
 
         /// <summary>
-        /// Ten undos are offered only when at least ten elements exist, so the loop below never
-        /// runs past an empty history.
+        /// Ten undos are offered only when ten undo steps exist, so the loop below never runs past
+        /// an empty history. One step takes both an empty rack and the last event of the rack
+        /// before it, so each rack after the first counts one step less than its elements.
         /// </summary>
-        public bool Undo10EventCmdCanExecute(object parameter) => TotalElementsCount >= 10;
+        public bool Undo10EventCmdCanExecute(object parameter) => TotalElementsCount - Math.Max(RackCount - 1, 0) >= 10;
 
 
         private void Undo10EventCmdExecute()
@@ -65,7 +56,7 @@ namespace FourteenOneEngine
                 Undo();
             }
 
-            ProcessAfterAction(suppressScreenshotCapture: true);
+            ProcessAfterAction(preserveRedoStack: true, suppressScreenshotCapture: true);
             SendMatchState();
         }
 
@@ -84,7 +75,7 @@ namespace FourteenOneEngine
                 Redo();
             }
 
-            ProcessAfterAction(suppressScreenshotCapture: true);
+            ProcessAfterAction(preserveRedoStack: true, suppressScreenshotCapture: true);
             SendMatchState();
         }
 
@@ -101,7 +92,7 @@ namespace FourteenOneEngine
                 Undo();
             }
 
-            ProcessAfterAction(suppressScreenshotCapture: true);
+            ProcessAfterAction(preserveRedoStack: true, suppressScreenshotCapture: true);
             SendMatchState();
         }
 
@@ -118,10 +109,423 @@ namespace FourteenOneEngine
                 Redo();
             }
 
-            ProcessAfterAction(suppressScreenshotCapture: true);
+            ProcessAfterAction(preserveRedoStack: true, suppressScreenshotCapture: true);
             SendMatchState();
         }
 
+
+        #endregion
+
+
+
+        #region Match and scoring commands
+
+
+        /// <summary>
+        /// A match starts once; on a first run the stacks do not exist yet and are created here.
+        /// </summary>
+        private bool StartMatchCmdCanExecute(object parameter) => !MatchStarted;
+
+
+        private void StartMatchCmdExecute()
+        {
+            if (_matchElements == null)
+            {
+                _matchElements = new Stack<MatchElement>();
+            }
+            if (_redoStack == null)
+            {
+                _redoStack = new Stack<Redoable>();
+            }
+            _matchElements.Push(new MatchElements.MatchStart(DateTime.Now));
+
+            ProcessAfterAction();
+            SendMatchState();
+        }
+
+
+        private void NewMatchCmdExecute()
+        {
+            MessageBoxResult result = MessageBoxResult.OK;
+
+            // Same warning as when loading a match over unsaved data.
+            if (CompletedRacks > 0 && HasUnsavedMatchData)
+            {
+                result = MessageBox.Show("The current match contains unsaved data. If you start a new match now, this data will be lost. Are you sure you want to proceed?",
+                    "Unsaved data", MessageBoxButton.OKCancel, MessageBoxImage.Exclamation, MessageBoxResult.Cancel);
+            }
+
+            if (result == MessageBoxResult.OK)
+            {
+                _matchElements = new Stack<MatchElement>();
+                _redoStack = new Stack<Redoable>();
+                MatchUniqueId = Guid.NewGuid();
+                TimerPausedByUser = false;
+                _shotTimer.Reset();
+
+                ProcessAfterAction();
+                // Nothing of the new match needs saving yet.
+                HasUnsavedMatchData = false;
+                SendMatchState();
+            }
+        }
+
+
+        private bool UndoEventCmdCanExecute(object parameter) => HasElements;
+
+
+        private void UndoEventCmdExecute()
+        {
+            Undo();
+
+            ProcessAfterAction(preserveRedoStack: true, suppressScreenshotCapture: true);
+            SendMatchState();
+        }
+
+
+        /// <summary>
+        /// The first rack follows the breakshot decision; each next one follows the end of the
+        /// rack before it, until a player reaches the target.
+        /// </summary>
+        private bool NextRackCmdCanExecute(object parameter) => IsOutOfNormalRackAction && !OnePlayerHasEnoughPoints();
+
+
+        private void NextRackCmdExecute()
+        {
+            // The ended rack is closed with its RACK_ENDS event, as Redo does.
+            if (IsInRack)
+            {
+                CurrentRack.AddEvent(new RackEvent(PlayEventType.RACK_ENDS));
+            }
+            _matchElements.Push(new MatchElements.Rack(AllMatchElements.Count(me => me is MatchElements.Rack) + 1));
+
+            ProcessAfterAction();
+            SendMatchState();
+        }
+
+
+        /// <summary>
+        /// The incoming player's shot timer is started by hand, unless it already runs; out of the
+        /// normal rack action the button stays available.
+        /// </summary>
+        private bool PlayerSwitchDoneCanExecute(object parameter) => CurrentPlayer.HasValue && (!ShotTimerRunning || IsOutOfNormalRackAction);
+
+
+        private void PlayerSwitchDoneCmdExecute()
+        {
+            TimerPausedByUser = false;
+            _shotTimer.Restart();
+
+            SendMatchState(new LiveEventParameters
+            {
+                IsTimeRestartingLiveEvent = true
+            });
+        }
+
+
+        /// <summary>
+        /// Stops the shot timer when the shot is played, so waiting for the result adds no time.
+        /// </summary>
+        private bool ShotFiredCmdCanExecute(object parameter) => ShotTimerRunning;
+
+
+        private void ShotFiredCmdExecute()
+        {
+            _shotTimer.Stop();
+
+            SendMatchState(new LiveEventParameters
+            {
+                IsTimeStoppingLiveEvent = true
+            });
+        }
+
+
+        /// <summary>
+        /// Resets a running shot timer, and restarts a stopped one from zero.
+        /// </summary>
+        private void TimerCmdExecute()
+        {
+            TimerPausedByUser = false;
+            bool restart = !_shotTimer.IsRunning;
+            if (restart)
+            {
+                _shotTimer.Restart();
+            }
+            else
+            {
+                _shotTimer.Reset();
+            }
+
+            SendMatchState(new LiveEventParameters
+            {
+                IsTimeRestartingLiveEvent = restart,
+                IsTimeResettingLiveEvent = !restart
+            });
+        }
+
+
+        /// <summary>
+        /// A shot can be entered for the player at the table while the rack and the match go on
+        /// and no break-foul decision or three-foul penalty is pending.
+        /// </summary>
+        private bool CanEnterShot() => BreakshotDecisionMade && !MatchEnded && ShouldIntentChangeBeAllowed();
+
+
+        /// <summary>
+        /// The player cannot pocket more balls than the rack holds or than the points still
+        /// needed.
+        /// </summary>
+        private bool CanMakeBalls(int balls) => CanEnterShot() && CurrentRack.PocketedBallsCount + balls <= 15 && CurrentPlayerCurrentScore + balls <= CurrentPlayerGoingTo;
+
+
+        /// <summary>
+        /// A breaking foul is possible on an opening break: the first shot of the first rack, or
+        /// of a rack that follows a reracking foul.
+        /// </summary>
+        private bool IsOpeningBreak() => IsInRack && !CurrentRack.HasEventsByPlayers &&
+                                         (IsCurrentRackFirstRack || PreviousRack.HasEventsByPlayers &&
+                                            (PreviousRack.AllEventsByPlayers.Last().EventType == PlayEventType.RERACK_ON_BREAK_FOUL ||
+                                             PreviousRack.AllEventsByPlayers.Last().EventType == PlayEventType.THREE_FOUL_RERACK));
+
+
+        private RackEvent Shot(PlayEventType type, ShotIntent intent) => new RackEvent(type, intent, PlayerPlaying.Value, _shotTimer.Elapsed);
+
+
+        /// <summary>
+        /// Adds the event to the current rack and times the next shot: the shot timer restarts
+        /// when the same player stays at the table, or on a change of player with
+        /// AutoStartTimerOnPlayerChange, unless the rack or the match is ending; otherwise it
+        /// resets. Peers get the state with the timer change added to the live event.
+        /// </summary>
+        private void RecordRackEvent(RackEvent rackEvent, LiveEventParameters liveEvtParams = null)
+        {
+            CurrentRack.AddEvent(rackEvent);
+            ProcessAfterAction();
+
+            bool timeNextShot = !IsOutOfNormalRackAction && !MatchEnded && (CurrentPlayer == rackEvent.Player || AutoStartTimerOnPlayerChange);
+            TimerPausedByUser = false;
+            if (timeNextShot)
+            {
+                _shotTimer.Restart();
+            }
+            else
+            {
+                _shotTimer.Reset();
+            }
+
+            liveEvtParams = liveEvtParams ?? new LiveEventParameters();
+            liveEvtParams.IsTimeRestartingLiveEvent = timeNextShot;
+            liveEvtParams.IsTimeResettingLiveEvent = !timeNextShot;
+            liveEvtParams.IsPlayerTurnLosingEvent = CurrentPlayer != rackEvent.Player;
+            SendMatchState(liveEvtParams);
+        }
+
+
+        /// <summary>
+        /// A foul shows the foul message picked by the fouling player's foul run before it, here
+        /// and on the peers.
+        /// </summary>
+        private void RecordFoul(PlayEventType type, ShotIntent intent)
+        {
+            var playerThatFouled = PlayerPlaying.Value;
+            int liveFoulCountBeforeRecalc = (playerThatFouled == PlayerPositionTag.ONE ? PlayerVm_1 : PlayerVm_2).LiveFoulCount;
+
+            RecordRackEvent(Shot(type, intent), new LiveEventParameters
+            {
+                IsPlayerFoulLiveEvent = true,
+                PlayerThatFouled = playerThatFouled,
+                LiveFoulCount = liveFoulCountBeforeRecalc
+            });
+            ShowThenHideFoulMessage(playerThatFouled, liveFoulCountBeforeRecalc, 3000);
+        }
+
+
+        private bool Makes1BallCmdCanExecute(object parameter) => CanMakeBalls(1);
+        private void Makes1BallCmdExecute() => RecordRackEvent(Shot(PlayEventType.POCKET_1_BALL, ShotIntent.Make));
+
+        private bool Makes2BallsCmdCanExecute(object parameter) => CanMakeBalls(2);
+        private void Makes2BallsCmdExecute() => RecordRackEvent(Shot(PlayEventType.POCKET_2_BALLS, ShotIntent.Make));
+
+        private bool Makes3BallsCmdCanExecute(object parameter) => CanMakeBalls(3);
+        private void Makes3BallsCmdExecute() => RecordRackEvent(Shot(PlayEventType.POCKET_3_BALLS, ShotIntent.Make));
+
+        private bool Makes4BallsCmdCanExecute(object parameter) => CanMakeBalls(4);
+        private void Makes4BallsCmdExecute() => RecordRackEvent(Shot(PlayEventType.POCKET_4_BALLS, ShotIntent.Make));
+
+        private bool Makes5BallsCmdCanExecute(object parameter) => CanMakeBalls(5);
+        private void Makes5BallsCmdExecute() => RecordRackEvent(Shot(PlayEventType.POCKET_5_BALLS, ShotIntent.Make));
+
+        private bool LegalShotNoBallCmdCanExecute(object parameter) => CanEnterShot();
+        private void LegalShotNoBallCmdExecute() => RecordRackEvent(Shot(PlayEventType.LEGAL_NO_BALL, ShotIntent.Make));
+
+        private bool LegalSafeCmdCanExecute(object parameter) => CanEnterShot();
+        private void LegalSafeCmdExecute() => RecordRackEvent(Shot(PlayEventType.LEGAL_NO_BALL, ShotIntent.Safe));
+
+        private bool FoulCmdCanExecute(object parameter) => CanEnterShot();
+        private void FoulCmdExecute() => RecordFoul(PlayEventType.FOUL, ShotIntent.Make);
+
+        private bool FoulOnSafeCmdCanExecute(object parameter) => CanEnterShot();
+        private void FoulOnSafeCmdExecute() => RecordFoul(PlayEventType.FOUL, ShotIntent.Safe);
+
+        private bool FoulIntentionalCmdCanExecute(object parameter) => CanEnterShot();
+        private void FoulIntentionalCmdExecute() => RecordFoul(PlayEventType.FOUL, ShotIntent.TakeFoul);
+
+        private bool BreakFoulCmdCanExecute(object parameter) => CanEnterShot() && IsOpeningBreak();
+        private void BreakFoulCmdExecute() => RecordRackEvent(Shot(PlayEventType.BREAK_FOUL, ShotIntent.Make));
+
+        /// <summary>
+        /// After a breaking foul the incoming player accepts the table or has the offender break
+        /// again, which ends the rack.
+        /// </summary>
+        private bool AcceptBreakFoulAndContinueCmdCanExecute(object parameter) => BreakshotDecisionMade && !MatchEnded && CurrentPlayerCommittedBreakFoul();
+        private void AcceptBreakFoulAndContinueCmdExecute() => RecordRackEvent(new RackEvent(PlayEventType.ACCEPT_ON_BREAK_FOUL, PlayerPlaying.Value));
+
+        private bool DemandRerackOnBreakFoulCmdCanExecute(object parameter) => BreakshotDecisionMade && !MatchEnded && CurrentPlayerCommittedBreakFoul();
+        private void DemandRerackOnBreakFoulCmdExecute() => RecordRackEvent(new RackEvent(PlayEventType.RERACK_ON_BREAK_FOUL, PlayerPlaying.Value));
+
+        /// <summary>
+        /// The player at the table with three fouls in a row takes the penalty, unless the
+        /// opponent didn't warn after the second one.
+        /// </summary>
+        private bool ThirdFoulCmdCanExecute(object parameter) => CurrentPlayerOnThreeFoulOrMore();
+
+
+        private void ThirdFoulCmdExecute()
+        {
+            var playerThatGetsPenalty = PlayerPlaying.Value;
+
+            RecordRackEvent(new RackEvent(PlayEventType.THREE_FOUL_RERACK, playerThatGetsPenalty), new LiveEventParameters
+            {
+                IsPlayerThreeFoulPenaltyLiveEvent = true,
+                PlayerThatGetsPanelty = playerThatGetsPenalty
+            });
+            ShowThenHideThirdFoulRerackMessage(playerThatGetsPenalty, 3000);
+        }
+
+        private bool OpponentDidntWarnCmdCanExecute(object parameter) => CurrentPlayerOnThreeFoulOrMore();
+        private void OpponentDidntWarnCmdExecute() => RecordRackEvent(new RackEvent(PlayEventType.OPPONENT_DIDNT_WARN, PlayerPlaying.Value));
+
+
+        private bool AdjustmentCmdCanExecute(object parameter) => MatchStarted && !MatchEnded;
+
+
+        /// <summary>
+        /// Inside a rack the adjustment is one of its events; otherwise it is a match element.
+        /// </summary>
+        private void AdjustmentCmdExecute()
+        {
+            var dialog = new AdjustmentDialog { Owner = _view };
+            if (dialog.ShowDialog() == true)
+            {
+                if (IsInRack)
+                {
+                    CurrentRack.AddEvent(new RackEvent(PlayEventType.IN_RACK_ADJUSTMENT, new ScoreChange(dialog.Player1Change, dialog.Player2Change), dialog.Explanation));
+                }
+                else
+                {
+                    _matchElements.Push(new MatchElements.Adjustment(dialog.Player1Change, dialog.Player2Change, dialog.Explanation, isRackByRackInput: false));
+                }
+
+                ProcessAfterAction();
+                SendMatchState();
+            }
+        }
+
+
+        private void ChosePointerColorCmdExecute()
+        {
+            if (ColorPickerWPF.ColorPickerWindow.ShowDialog(PointerColor, out System.Windows.Media.Color color))
+            {
+                PointerColor = color;
+            }
+        }
+
+        #endregion
+
+
+        #region Stat glimpses
+
+        /// <summary>
+        /// Shows one statistic of both players on the live boards for a few seconds.
+        /// </summary>
+        private void Glimpse(string label, Func<PlayerViewModel, object> statistic)
+        {
+            StatGlimpseLabel = label;
+            StatGlimpseValue_Player1 = statistic(PlayerVm_1)?.ToString();
+            StatGlimpseValue_Player2 = statistic(PlayerVm_2)?.ToString();
+            DoStatGlimpse(label);
+        }
+
+        private void GlimpseOpiCmdExecute() => Glimpse("Offensive play index", p => p.OffensivePlayIndexString);
+        private void GlimpsePpasiCmdExecute() => Glimpse("Points per attempted scoring inning", p => p.PointsPerAttemptedScoringInningString);
+        private void GlimpseMissesCmdExecute() => Glimpse("Misses", p => p.Misses);
+        private void GlimpseLuckyOnMissCmdExecute() => Glimpse("Lucky on a miss", p => p.LuckyOnMiss);
+        private void GlimpseSmoothEndOfRunCmdExecute() => Glimpse("Smooth ends of run", p => p.SmoothEndOfRunPctString);
+        private void GlimpseSafetiesCmdExecute() => Glimpse("Safety success", p => p.SafetySuccessPctString);
+        private void GlimpsePocketingFoulsCmdExecute() => Glimpse("Fouls going for a ball", p => p.MakeIntentFoulCount);
+        private void GlimpseSafetyFoulsCmdExecute() => Glimpse("Fouls playing safe", p => p.SafeIntentFoulCount);
+        private void GlimpseIntentionalFoulsCmdExecute() => Glimpse("Intentional fouls", p => p.TakeFoulIntentFoulCount);
+        private void GlimpseTotalFoulsCmdExecute() => Glimpse("Total fouls", p => p.TotalFoulCount);
+
+        #endregion
+
+
+        #region Timer, stats and network updates
+
+        /// <summary>
+        /// Called ten times a second and on every shot timer change. Times are kept to whole
+        /// seconds, so the boards are redrawn once a second at most.
+        /// </summary>
+        private void UpdateTimer()
+        {
+            CurrentShotTimer = TimeSpan.FromSeconds(Math.Floor(_shotTimer.Elapsed.TotalSeconds));
+            ActualMatchDuration = ActualMatchStartTime.HasValue
+                ? TimeSpan.FromSeconds(Math.Floor(((ActualMatchEndTime ?? DateTime.Now) - ActualMatchStartTime.Value).TotalSeconds))
+                : TimeSpan.Zero;
+
+            IsPresentedMatchStartTimeParsable = DateTime.TryParse($"{PresentedMatchDate} {PresentedMatchStartTime}", out DateTime eventStart);
+            CountdownToEventStart = !IsPresentedMatchStartTimeParsable ? (TimeSpan?)null
+                : eventStart > DateTime.Now ? TimeSpan.FromSeconds(Math.Ceiling((eventStart - DateTime.Now).TotalSeconds))
+                : TimeSpan.Zero;
+        }
+
+
+        /// <summary>
+        /// The statistics the stats boards list, in order; those that rest on shot times or shot
+        /// intents only when their option is on.
+        /// </summary>
+        private void UpdateStatsShowing()
+        {
+            var stats = new List<PlayerStatistic> { PlayerStatistic.Score, PlayerStatistic.Runs, PlayerStatistic.ShotCount, PlayerStatistic.Separator,
+                PlayerStatistic.TotatFoulCount, PlayerStatistic.ThreeFoulsPenaltyCount, PlayerStatistic.BreakingFoulCount };
+            if (ShowStatsDependentOnShotIntent)
+            {
+                stats.AddRange(new[] { PlayerStatistic.MakeIntentFoulCount, PlayerStatistic.SafeIntentFoulCount, PlayerStatistic.TakeFoulIntentFoulCountBreakdown,
+                    PlayerStatistic.ReturnFoulCount, PlayerStatistic.DefensiveFoulCount, PlayerStatistic.Separator,
+                    PlayerStatistic.OffensivePlayIndex, PlayerStatistic.Ppasi, PlayerStatistic.SafetySuccess, PlayerStatistic.SmoothEndOfRun,
+                    PlayerStatistic.MissesCount, PlayerStatistic.LuckyOnMiss });
+            }
+            if (ShowStatsDependentOnShotTime)
+            {
+                stats.AddRange(new[] { PlayerStatistic.Separator, PlayerStatistic.TotalShotTime, PlayerStatistic.AvgShotTime });
+                if (ShowStatsDependentOnShotIntent)
+                {
+                    stats.AddRange(new[] { PlayerStatistic.AvgOffensiveShotTime, PlayerStatistic.AvgDefensiveShotTime });
+                }
+            }
+
+            StatsToShow.Clear();
+            stats.ForEach(StatsToShow.Add);
+        }
+
+
+        private void ObtainLocalNetworkIpAddress()
+        {
+            // The first IPv4 address of this host, as LocalAreaNetworkMessaging finds it.
+            LanIpAddress = System.Net.Dns.GetHostEntry(System.Net.Dns.GetHostName()).AddressList
+                .FirstOrDefault(ip => ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)?.ToString();
+            AddLocalAreNetworkLoggingLine($"Local network IP address: {LanIpAddress}.");
+        }
 
         #endregion
 
@@ -421,8 +825,6 @@ namespace FourteenOneEngine
                 { "SPS", "GBR" }
             };
 
-            FourteenOneEngine.Converters.RunListToRunStringConverter runListToRunStringConverter = new FourteenOneEngine.Converters.RunListToRunStringConverter();
-
             // The template's placeholders are positional. Each player adds 20 values, so the first
             // player listed fills {0}-{19} and the second fills {20}-{39}. Any change to the list
             // below must be matched in the template.
@@ -607,7 +1009,7 @@ namespace FourteenOneEngine
         private void CommitRackInputCmdExecute()
         {
             // The whole pending rack is recorded as a single end-of-rack adjustment.
-            FourteenOneEngine.MatchElements.Adjustment adjustment = new FourteenOneEngine.MatchElements.Adjustment(PlayerVm_1.RackByRackInputRackScore, PlayerVm_2.RackByRackInputRackScore, $"Rack by rack mode. Rack #{CurrentRackByRackNumber}", endOfRackAdjustment: true);
+            FourteenOneEngine.MatchElements.Adjustment adjustment = new FourteenOneEngine.MatchElements.Adjustment(PlayerVm_1.RackByRackInputRackScore, PlayerVm_2.RackByRackInputRackScore, $"Rack by rack mode. Rack #{CurrentRackByRackNumber}", isRackByRackInput: true);
             _matchElements.Push(adjustment);
 
             // Processing must come before the reset below so that CurrentScore already includes
@@ -622,16 +1024,11 @@ namespace FourteenOneEngine
             PlayerVm_1.RackByRackTempScore = PlayerVm_1.CurrentScore;
             PlayerVm_2.RackByRackTempScore = PlayerVm_2.CurrentScore;
 
-            // Reaching a target ends the match, so the match is auto-saved if that option is on
-            // and the state is saved in every case.
+            // Reaching a target ends the match: that player wins, which auto-saves the match if
+            // that option is on and saves the state in every case.
             if (PlayerVm_1.CurrentScore == PlayerVm_1.GoingTo.Value || PlayerVm_2.CurrentScore == PlayerVm_2.GoingTo.Value)
             {
-                if (AutoSaveMatchAtConclusion)
-                {
-                    AutoSaveMatch();
-                }
-
-                SaveState();
+                WinMatch(PlayerVm_1.CurrentScore == PlayerVm_1.GoingTo.Value ? PlayerPositionTag.ONE : PlayerPositionTag.TWO);
             }
         }
 

@@ -16,106 +16,6 @@ namespace FourteenOneEngine
 {
    public partial class ControlBoardViewModel : ViewModelBase
    {
-     #region FIELDS
-      private Window _view;
-
-      private EventedStopwatch _shotTimer;
-      /// <summary>
-      /// Stays null until the match history is created; the property handler checks for this before
-      /// recalculating.
-      /// </summary>
-      private Stack<MatchElement> _matchElements;
-      /// <summary>
-      /// Each tuple's Item2 is looked up as a Style resource key for the logo display.
-      /// </summary>
-      public ObservableCollection<Tuple<string, string>> _presentationLogos;
-      #endregion //FIELDS
-
-      private LocalAreaNetworkMessaging _localNetworkMessaging;
-
-      private ObservableCollection<RemoteMatchStateViewModel> _lanRemoteMatches; 
-      public ObservableCollection<RemoteMatchStateViewModel> LanRemoteMatches { get { return _lanRemoteMatches;} }
-
-      public ObservableCollection<CountryInfo> CountryFlagsCollection { get; set; }
-
-      public System.Guid MatchUniqueId { get; set; } 
-      public string MatchShortUniqueIdString { get; set; } 
-      public MatchControlsMode InputMode { get; set; }
-      public bool AutoSaveMatchAtConclusion { get; set; }
-      public bool HasUnsavedMatchData { get; set; }
-
-      public bool DoBroadcastMatchState { get; set; }
-      public bool DoListenToRemoteMatches { get; set; }
-
-      public bool AutoStartTimerOnPlayerChange { get; set; }
-
-      /// <summary>
-      /// Null means no player is at the table, and CurrentPlayerVm is then null too.
-      /// </summary>
-      public PlayerPositionTag? CurrentPlayer { get; set; } 
-
-      public PlayerViewModel CurrentPlayerVm { get; set; }
-      public TimeSpan CurrentShotTimer { get; set; } 
-      public TimeSpan ActualMatchDuration { get; set; } 
-      public int CompletedRacks { get; set; } 
-      public bool IsOutOfNormalRackAction { get; set; } 
-      public bool ShotTimerRunning { get; set; }
-      public bool ScoreboardsScreenshotsEnabled { get; set; }
-      public bool Blinker { get; set; } 
-
-      public string PresentedMatchStartTime { get; set; }
-      public bool IsPresentedMatchStartTimeParsable { get; set; }
-      public string PresentedMatchDate { get; set; }
-
-      public string EventText { get; set; }
-      public string AdditionalText { get; set; }
-
-      public bool IsEvenMatch { get; set; }
-
-      public TimeSpan? CountdownToEventStart { get; set; } 
-
-      public int MinRunForInclusionInRunsStat { get; set; }
-
-      public bool ShowCountdownToMatchStart { get; set; }
-      public bool ShowAdditionalText { get; set; }
-      public bool ShowCountryFlagOnPresentationBoards { get; set; }
-      public Tuple<string, string> SelectedPresentationLogo { get; set; } 
-      public Style SelectedPresentationLogoStyle { get; set; }
-
-      public bool ShowCountryFlags { get; set; }
-      public bool ShowNickname { get; set; }
-      public bool ShowRankingHandicap { get; set; }
-      public bool ShowShotTimer { get; set; }
-      public bool ShowShotTimerConditional { get; set; }
-      /// <summary>
-      /// Seconds, which are compared with CurrentShotTimer.
-      /// </summary>
-      public long ShowShotTimerThreshold { get; set; }
-      public bool ShowShotTimeAverage { get; set; }
-      public bool ShowShotTimeAverageBetweenRack { get; set; }
-      public bool ShowMatchDuration { get; set; }
-      public bool ShowMatchDurationBetweenRack { get; set; }
-      public bool EnablePointerCanvas { get; set; }
-      public Color PointerColor { get; set; } 
-      public bool ShowPlayingFor { get; set; }
-      public bool ShowPlayingForConditional { get; set; }
-      public long ShowPlayingForThreshold { get; set; }
-      public bool ShowStatsDependentOnShotTime { get; set; }
-      public bool ShowStatsDependentOnShotIntent { get; set; }
-      public bool ShowMatchDurationOnStatsBoards { get; set; }
-      public Tuple<string, string> SelectedStatsLogo { get; set; } 
-      public Style SelectedStatsLogoStyle { get; set; }
-
-      public bool ShowCountryFlagsOnFullScreenBoards { get; set; }
-      public bool ShowShotTimerOnFullScreenBoards { get; set; }
-      public bool ShowMatchDurationOnFullScreenBoards { get; set; } 
-      public bool ShowShotTimeAverageOnFullScreenBoards { get; set; } 
-      public bool ShowStatsDependentOnShotIntentOnFullScreenBoards { get; set; }
-
-
-      public RemoteMatchStateViewModel ObservedMatch { get; set; }
-      public RemoteMatchStateViewModel SelectedRemoteMatch { get; set; }
-
      #region COMMANDS
 
      private void ObserveRemoteMatchCmdExecute()
@@ -275,7 +175,7 @@ namespace FourteenOneEngine
               // are rebuilt from the remote state and not from the local match.
               RestoreMatchStateObject(ObservedMatch.State);
 
-              ProcessAfterAction(false);
+              ProcessAfterAction(preserveRedoStack: true);
 
               // LiveEvtParams holds the single event that caused this send. A foul and a
               // three-foul penalty are handled as alternatives. Timer events form their own chain,
@@ -344,7 +244,7 @@ namespace FourteenOneEngine
       /// </summary>
       private void _localNetworkMessaging_MatchStateReceivingError(string addressInfo, string matchId)
       {
-         AddLocalAreNetworkLoggingLine("WARNING: Error receiving match state from '" + addressInfo + "'. Match id: '$" + ShortenMatchId(matchId) + "'.");
+         AddLocalAreNetworkLoggingLine("WARNING: Error receiving match state from '" + addressInfo + "'. Match id: '" + ShortenMatchId(matchId) + "'.");
       }
 
       private void _localNetworkMessaging_MatchStateSendingError(string addressInfo)
@@ -488,14 +388,6 @@ namespace FourteenOneEngine
                TakeScreenshotForTypesIfTurnedOn(ScoreboardType.FullScreen);
             }
          }
-         else if (e.PropertyName == "ShowFoulMessage" || e.PropertyName == "ShowFoulMessage")
-         {
-            if ((e.PropertyName == "ShowFoulMessage" && PlayerVm_1.ShowFoulMessage == false) ||
-                (e.PropertyName == "ShowFoulMessage" && PlayerVm_2.ShowFoulMessage == false))
-            {
-               TakeScreenshotForTypesIfTurnedOn(ScoreboardType.LiveScoring);
-            }
-         }
          else if (e.PropertyName == "CurrentPlayer")
          {
             // With no current player CurrentPlayerVm becomes null. Otherwise ONE maps to
@@ -536,7 +428,7 @@ namespace FourteenOneEngine
 
             RestoreMatchStateObject(ObservedMatch.State);
 
-            ProcessAfterAction(false);
+            ProcessAfterAction(preserveRedoStack: true);
           }
           else
           {
@@ -561,6 +453,12 @@ namespace FourteenOneEngine
 
             TakeScreenshotForTypesIfTurnedOn(ScoreboardType.LiveScoring, ScoreboardType.FullScreen, ScoreboardType.RackByRackScoring,
                                              ScoreboardType.Stats, ScoreboardType.Presentation);
+         }
+         else if (e.PropertyName == "ShowFoulMessage" || e.PropertyName == "Show2ndFoulMessage" ||
+                  e.PropertyName == "Show3rdFoulMessage" || e.PropertyName == "Show3FoulPenaltyMessage")
+         {
+            // A foul message appearing or going away changes what the live boards show.
+            TakeScreenshotForTypesIfTurnedOn(ScoreboardType.LiveScoring);
          }
       }
 

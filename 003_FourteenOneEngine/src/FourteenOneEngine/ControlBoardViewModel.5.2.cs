@@ -33,7 +33,7 @@ namespace FourteenOneEngine
         {
             // The count before this foul picks the message: 0 is the first foul, 1 the second, 2
             // or more the third. A negative count shows nothing.
-            if (playerThatFouled == PlayerPositionTag.Player_1)
+            if (playerThatFouled == PlayerPositionTag.ONE)
             {
                 if (liveFoulCountBeforeRecalc == 0) { PlayerVm_1.ShowFoulMessage = true; return; }
                 else if (liveFoulCountBeforeRecalc == 1) { PlayerVm_1.Show2ndFoulMessage = true; return; }
@@ -51,7 +51,7 @@ namespace FourteenOneEngine
         /// </summary>
         private void HideFoulMessage(PlayerPositionTag playerThatFouled, int liveFoulCountBeforeRecalc)
         {
-            if (playerThatFouled == PlayerPositionTag.Player_1)
+            if (playerThatFouled == PlayerPositionTag.ONE)
             {
                 if (liveFoulCountBeforeRecalc == 0) { PlayerVm_1.ShowFoulMessage = false; return; }
                 else if (liveFoulCountBeforeRecalc == 1) { PlayerVm_1.Show2ndFoulMessage = false; return; }
@@ -83,7 +83,7 @@ namespace FourteenOneEngine
         }
         private void ShowThirdFoulRerackMessage(PlayerPositionTag playerThatGetsPenalty)
         {
-            if (playerThatGetsPenalty == PlayerPositionTag.Player_1)
+            if (playerThatGetsPenalty == PlayerPositionTag.ONE)
             {
                 PlayerVm_1.Show3FoulPenaltyMessage = true;
             }
@@ -94,7 +94,7 @@ namespace FourteenOneEngine
         }
         private void HideThirdFoulRerackMessage(PlayerPositionTag playerThatGetsPenalty)
         {
-            if (playerThatGetsPenalty == PlayerPositionTag.Player_1)
+            if (playerThatGetsPenalty == PlayerPositionTag.ONE)
             {
                 PlayerVm_1.Show3FoulPenaltyMessage = false;
             }
@@ -149,6 +149,7 @@ namespace FourteenOneEngine
         }
         public void WinMatch(PlayerPositionTag pl)
         {
+            TimerPausedByUser = false;
             _shotTimer.Reset();
             // The conclusion is pushed before the broadcast, the auto-save and SaveState, so all
             // three include it.

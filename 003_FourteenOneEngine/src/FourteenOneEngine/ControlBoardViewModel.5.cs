@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace FourteenOneEngine
 {
-    public class ControlBoardViewModel : ViewModelBase
+    public partial class ControlBoardViewModel : ViewModelBase
     {
         /// <summary>
         /// Rebuilds every displayed value from AllMatchElements and the redo stack, so the cost

@@ -6,9 +6,9 @@ namespace FourteenOneEngine
     {
         /// <summary>
         /// Pass true to keep the redo stack. Otherwise the change counts as new, unsaved match data
-        /// and redo history is dropped.
+        /// and redo history is dropped. Pass suppressScreenshotCapture to skip the board screenshots.
         /// </summary>
-        private void ProcessAfterAction(bool preserveRedoStack = false)
+        private void ProcessAfterAction(bool preserveRedoStack = false, bool suppressScreenshotCapture = false)
         {
             RecalculateState();
             if (!preserveRedoStack)
@@ -17,8 +17,9 @@ namespace FourteenOneEngine
                 NextEventDescription = null;
                 HasUnsavedMatchData = true;
             }
-            TakeScreenshotForTypesIfTurnedOn(ScoreboardType.LiveScoring, ScoreboardType.RackByRackScoring,
-                ScoreboardType.FullScreen, ScoreboardType.Stats);
+            if (!suppressScreenshotCapture)
+                TakeScreenshotForTypesIfTurnedOn(ScoreboardType.LiveScoring, ScoreboardType.RackByRackScoring,
+                    ScoreboardType.FullScreen, ScoreboardType.Stats);
         }
     }
 }

@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 
-using ca.calleza.core;
 using System.Threading;
 using System.Windows.Media.Effects;
 using System.Windows.Controls;
@@ -183,7 +182,7 @@ namespace FourteenOneEngine
         {
             if (pl != null)
             { 
-                return pl == PlayerPositionTag.PlayerOne ? PlayerVm_1.Name : PlayerVm_2.Name;
+                return pl == PlayerPositionTag.ONE ? PlayerVm_1.Name : PlayerVm_2.Name;
 
             }
             else return null;
@@ -259,7 +258,7 @@ namespace FourteenOneEngine
             // Throws InvalidOperationException before the match has started.
             if (MatchStarted)
             {
-                return pl == PlayerPositionTag.PlayerOne ? PlayerVm_1.GoingTo.Value : PlayerVm_2.GoingTo.Value;
+                return pl == PlayerPositionTag.ONE ? PlayerVm_1.GoingTo.Value : PlayerVm_2.GoingTo.Value;
             }
             else throw new InvalidOperationException();
         }
@@ -303,7 +302,7 @@ namespace FourteenOneEngine
                 {
                     // An intentional foul counts as accepted when, just before it, the player's
                     // foul run was shorter than the opponent's. Otherwise it counts as rejected.
-                    if (PlayerFoulRunCount(pl, allRackEvents.GetRange(0, allRackEvents.IndexOf(singleRE))) < PlayerFoulRunCount(pl == PlayerPositionTag.PlayerOne ? PlayerPositionTag.PlayerTwo : PlayerPositionTag.PlayerOne, allRackEvents.GetRange(0, allRackEvents.IndexOf(singleRE))))
+                    if (PlayerFoulRunCount(pl, allRackEvents.GetRange(0, allRackEvents.IndexOf(singleRE))) < PlayerFoulRunCount(pl == PlayerPositionTag.ONE ? PlayerPositionTag.TWO : PlayerPositionTag.ONE, allRackEvents.GetRange(0, allRackEvents.IndexOf(singleRE))))
                     {
                         accepted++;
                     }
@@ -363,7 +362,7 @@ namespace FourteenOneEngine
             {
                 var rackEvents = AllRackEvents;
                 var playerCurrentScore = _matchElements.Select(e => e.GetScoreChange()).Sum().ForPlayer(pl);
-                var playerGoingTo = pl == PlayerPositionTag.PlayerOne ? PlayerVm_1.GoingTo.Value : PlayerVm_2.GoingTo.Value;
+                var playerGoingTo = pl == PlayerPositionTag.ONE ? PlayerVm_1.GoingTo.Value : PlayerVm_2.GoingTo.Value;
                 // Counts Make-intent legal no-ball shots whose next event in the whole match, by
                 // either player, has an intent other than Make. The last event never counts. The
                 // score test uses the current score, so the count is 0 while the player is one
@@ -417,7 +416,7 @@ namespace FourteenOneEngine
 			var allRackEvents = AllRackEvents;
 
 			var playerRackEvents = AllRackEventsByPlayer(pl);
-			var otherPlayerRackEvents = AllRackEventsByPlayer(pl == PlayerPositionTag.PlayerOne ? PlayerPositionTag.PlayerTwo : PlayerPositionTag.PlayerOne);
+			var otherPlayerRackEvents = AllRackEventsByPlayer(pl == PlayerPositionTag.ONE ? PlayerPositionTag.TWO : PlayerPositionTag.ONE);
 
 			List<RackEvent> scoringEvents = playerRackEvents.Where(re => EventTypesData.Instance.BallMakingEventTypes.Contains(re.EventType) || EventTypesData.Instance.RunEndingEventTypes.Contains(re.EventType)).ToList();
 
@@ -449,7 +448,7 @@ namespace FourteenOneEngine
 					}
 					else if (e.Intent == ShotIntent.TakeFoul && e.EventType == PlayEventType.FOUL)
 					{
-						if (PlayerFoulRunCount(pl, allRackEvents.GetRange(0, allRackEvents.IndexOf(e))) < PlayerFoulRunCount(pl == PlayerPositionTag.PlayerOne ? PlayerPositionTag.PlayerTwo : PlayerPositionTag.PlayerOne, allRackEvents.GetRange(0, allRackEvents.IndexOf(e))))
+						if (PlayerFoulRunCount(pl, allRackEvents.GetRange(0, allRackEvents.IndexOf(e))) < PlayerFoulRunCount(pl == PlayerPositionTag.ONE ? PlayerPositionTag.TWO : PlayerPositionTag.ONE, allRackEvents.GetRange(0, allRackEvents.IndexOf(e))))
 						{
 							++takeFoulAcceptRunCount;
 						}
@@ -571,11 +570,11 @@ namespace FourteenOneEngine
                         // each target, for example "WINS 100/100 - 80/125".
                         if ((PlayerVm_1.GoingTo == PlayerVm_2.GoingTo))
                         {
-                            return pl == PlayerPositionTag.PlayerOne ? $"WINS {PlayerVm_1.CurrentScore} - {PlayerVm_2.CurrentScore}" : $"WINS {PlayerVm_2.CurrentScore} - {PlayerVm_1.CurrentScore}";
+                            return pl == PlayerPositionTag.ONE ? $"WINS {PlayerVm_1.CurrentScore} - {PlayerVm_2.CurrentScore}" : $"WINS {PlayerVm_2.CurrentScore} - {PlayerVm_1.CurrentScore}";
                         }
                         else
                         {
-                            return pl == PlayerPositionTag.PlayerOne ? $"WINS {PlayerVm_1.CurrentScore}/{PlayerVm_1.GoingTo} - {PlayerVm_2.CurrentScore}/{PlayerVm_2.GoingTo}" : $"WINS {PlayerVm_2.CurrentScore}/{PlayerVm_2.GoingTo} - {PlayerVm_1.CurrentScore}/{PlayerVm_1.GoingTo}";
+                            return pl == PlayerPositionTag.ONE ? $"WINS {PlayerVm_1.CurrentScore}/{PlayerVm_1.GoingTo} - {PlayerVm_2.CurrentScore}/{PlayerVm_2.GoingTo}" : $"WINS {PlayerVm_2.CurrentScore}/{PlayerVm_2.GoingTo} - {PlayerVm_1.CurrentScore}/{PlayerVm_1.GoingTo}";
                         }
                     }
                     else if (lastDoublingParticipationEvent.GetMetaPlayEventType() == MetaPlayEventType.FORFEITS)
@@ -597,11 +596,11 @@ namespace FourteenOneEngine
                     {
                         if ((PlayerVm_1.GoingTo == PlayerVm_2.GoingTo))
                         {
-                            return pl == PlayerPositionTag.PlayerOne ? $"LOSES {PlayerVm_1.CurrentScore} - {PlayerVm_2.CurrentScore}" : $"LOSES {PlayerVm_2.CurrentScore} - {PlayerVm_1.CurrentScore}";
+                            return pl == PlayerPositionTag.ONE ? $"LOSES {PlayerVm_1.CurrentScore} - {PlayerVm_2.CurrentScore}" : $"LOSES {PlayerVm_2.CurrentScore} - {PlayerVm_1.CurrentScore}";
                         }
                         else
                         {
-                            return pl == PlayerPositionTag.PlayerOne ? $"LOSES {PlayerVm_1.CurrentScore}/{PlayerVm_1.GoingTo} - {PlayerVm_2.CurrentScore}/{PlayerVm_2.GoingTo}" : $"LOSES {PlayerVm_2.CurrentScore}/{PlayerVm_2.GoingTo} - {PlayerVm_1.CurrentScore}/{PlayerVm_1.GoingTo}";
+                            return pl == PlayerPositionTag.ONE ? $"LOSES {PlayerVm_1.CurrentScore}/{PlayerVm_1.GoingTo} - {PlayerVm_2.CurrentScore}/{PlayerVm_2.GoingTo}" : $"LOSES {PlayerVm_2.CurrentScore}/{PlayerVm_2.GoingTo} - {PlayerVm_1.CurrentScore}/{PlayerVm_1.GoingTo}";
                         }
                     }
                     else if (lastDoublingParticipationEvent.GetMetaPlayEventType() == MetaPlayEventType.FORFEITS)
@@ -625,8 +624,8 @@ namespace FourteenOneEngine
         }
 		private bool? PlayerIsWinner(PlayerPositionTag pl)
         {
-            // Uses the first Conclusion found in AllMatchElements.
-            var lastDoublingParticipationEvent = AllMatchElements.FirstOrDefault(me => me.GetType() == typeof(Conclusion)) as Conclusion;
+            // Uses the newest Conclusion, as ConclusionElement does.
+            var lastDoublingParticipationEvent = AllMatchElements.LastOrDefault(me => me.GetType() == typeof(Conclusion)) as Conclusion;
             if (lastDoublingParticipationEvent != null)
             {
                 if (lastDoublingParticipationEvent.GetAssociatedPlayer().Value == pl)
@@ -676,7 +675,7 @@ namespace FourteenOneEngine
 
         private bool PlayerIsDisqualified(PlayerPositionTag pl)
         {
-            var lastDoublingParticipationEvent = AllMatchElements.FirstOrDefault(me => me.GetType() == typeof(Conclusion)) as Conclusion;
+            var lastDoublingParticipationEvent = AllMatchElements.LastOrDefault(me => me.GetType() == typeof(Conclusion)) as Conclusion;
             if (lastDoublingParticipationEvent != null)
             {
                 // True only for the player named in an IS_DISQUALIFIED conclusion.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ca.veltania.extensions;
+using io.veltania.extensions;
 using FourteenOneEngine.MatchElements;
 
 namespace FourteenOneEngine
@@ -9,12 +9,12 @@ namespace FourteenOneEngine
     public partial class ControlBoardViewModel : ViewModelBase
     {
         /// <summary>
-        /// Looks only at the first element whose exact type is Conclusion; Value assumes that
+        /// Looks only at the newest element whose exact type is Conclusion; Value assumes that
         /// conclusion has a player and throws if it has none.
         /// </summary>
         private bool PlayerHasForfeited(PlayerPositionTag pl)
         {
-            var c = AllMatchElements.FirstOrDefault(me => me.GetType() == typeof(MatchElements.Conclusion)) as
+            var c = AllMatchElements.LastOrDefault(me => me.GetType() == typeof(MatchElements.Conclusion)) as
                     MatchElements.Conclusion;
             if (c != null)
             {
@@ -308,8 +308,8 @@ namespace FourteenOneEngine
 
         private System.Tuple<double,int,int> CalculateSafetySuccess(PlayerPositionTag pl)
         {
-            var opp = pl == PlayerPositionTag.PLAYER_1 ?
-                PlayerPositionTag.PLAYER_2 : PlayerPositionTag.PLAYER_1;
+            var opp = pl == PlayerPositionTag.ONE ?
+                PlayerPositionTag.TWO : PlayerPositionTag.ONE;
             var foulsForception = 0;
             var successes = 0;
 
@@ -369,7 +369,7 @@ namespace FourteenOneEngine
         {
             // Item1 holds the runs in playing order and Item2 whether the last one is still going
             // on.
-            if (pl == PlayerPositionTag.PLAYER_1)
+            if (pl == PlayerPositionTag.ONE)
                 return CreateRunsString(PlayerVm_1.Runs.Item1, PlayerVm_1.Runs.Item2, MinRunForInclusionInRunsStat);
             else
                 return CreateRunsString(PlayerVm_2.Runs.Item1, PlayerVm_2.Runs.Item2, MinRunForInclusionInRunsStat);

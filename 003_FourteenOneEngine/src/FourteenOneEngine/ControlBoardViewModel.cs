@@ -42,7 +42,8 @@ namespace FourteenOneEngine
         /// <summary>
         /// The newest element sits on top, so Peek gives the latest one and LINQ over the stack
         /// walks newest to oldest. Anything that needs match order reverses a copy, as
-        /// AllMatchElements and AllRacks do.
+        /// AllMatchElements and AllRacks do. Stays null until the match history is created; the
+        /// property handler checks for this before recalculating.
         /// </summary>
         private Stack<MatchElement>    _matchElements;
         private Stack<Redoable>        _redoStack;
@@ -112,6 +113,14 @@ namespace FourteenOneEngine
         public ICommand                SwitchToRackByRackInputModeCmd { get; private set; }
         public ICommand                SwitchToByInningsInputModeCmd { get; private set; }
 
+        // rack by rack input
+        public ICommand                BallsCountInputCmd { get; private set; }
+        public ICommand                BallsCountEraseInputCmd { get; private set; }
+        public ICommand                P1FoulInputCmd { get; private set; }
+        public ICommand                P2FoulInputCmd { get; private set; }
+        public ICommand                CommitRackInputCmd { get; private set; }
+        public ICommand                ResetRackInputCmd { get; private set; }
+
         public ICommand                SaveMatchCmd { get; private set; }
         public ICommand                LoadMatchCmd { get; private set; }
         public ICommand                ExportAllMatchDataToClipboardCmd { get; private set; }
@@ -160,6 +169,9 @@ namespace FourteenOneEngine
         /// </summary>
         public int CurrentYear { get { return DateTime.Today.Year; } }
 
+        /// <summary>
+        /// Each tuple's Item2 is looked up as a Style resource key for the logo display.
+        /// </summary>
         public ObservableCollection<Tuple<string,string>>       _presentationLogos;
         public  ObservableCollection<Tuple<string,string>>      PresentationLogos { get { return _presentationLogos; } }
 
@@ -795,6 +807,9 @@ namespace FourteenOneEngine
         }
 
         private PlayerPositionTag? _currentPlayer;
+        /// <summary>
+        /// Null means no player is at the table, and CurrentPlayerVm is then null too.
+        /// </summary>
         public PlayerPositionTag? CurrentPlayer 
         { 
             get { return _currentPlayer; }

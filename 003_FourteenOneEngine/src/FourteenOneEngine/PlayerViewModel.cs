@@ -904,7 +904,7 @@ namespace FourteenOneEngine
         }
 
         //
-        private double _ballsPerInning;
+        private double _ballsPerInning = double.NaN;
         /// <summary>
         /// This field starts at 0 rather than NaN. Assigning 0 first raises nothing and leaves
         /// BallsPerInningString null.
@@ -962,7 +962,7 @@ namespace FourteenOneEngine
         }
 
         //
-        private double _pointsPerInning;
+        private double _pointsPerInning = double.NaN;
         public double PointsPerInning
         {
             get
@@ -1016,7 +1016,7 @@ namespace FourteenOneEngine
         }
 
         //
-        private double _ballsPerAttemptedScoringInning;
+        private double _ballsPerAttemptedScoringInning = double.NaN;
         public double BallsPerAttemptedScoringInning
         {
             get
@@ -1071,7 +1071,7 @@ namespace FourteenOneEngine
         }
 
         //
-        private double _pointsPerAttemptedScoringInning;
+        private double _pointsPerAttemptedScoringInning = double.NaN;
         public double PointsPerAttemptedScoringInning
         {
             get

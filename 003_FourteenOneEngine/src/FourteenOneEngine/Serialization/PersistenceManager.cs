@@ -166,12 +166,12 @@ namespace FourteenOneEngine.Serialization
             {
                 if (!set.IsSubsetOf(AppDomain.CurrentDomain.PermissionSet))
                 {
-                    path = filename + extension;
+                    path = filename + "." + extension;
                 }
             }
             catch
             {
-                path = filename + extension;
+                path = filename + "." + extension;
             }
 
             return path;
