@@ -343,6 +343,39 @@ namespace FourteenOneEngine
         }
 
         /// <summary>
+        /// Closing the board saves the state.
+        /// </summary>
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            ViewModel.AppClosingCmd.Execute(null);
+        }
+
+        /// <summary>
+        /// Choosing a board in a scoreboard row opens it in place of that row's previous board.
+        /// </summary>
+        private void BoardComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ((ScoreboardViewModel)((ComboBox)sender).DataContext).ChangeBoardCmd.Execute(e);
+        }
+
+        /// <summary>
+        /// Each ball-count radio button is registered, so UnselectAllBallsScoreButtonRequested
+        /// clears it.
+        /// </summary>
+        private void BallsScoreRadioButton_Loaded(object sender, RoutedEventArgs e)
+        {
+            _ballsScoreButtonToUnselect.Add((RadioButton)sender);
+        }
+
+        /// <summary>
+        /// A ball count that is no longer chosen is taken back out of the rack input.
+        /// </summary>
+        private void BallsScoreRadioButton_Unchecked(object sender, RoutedEventArgs e)
+        {
+            ViewModel.BallsCountEraseInputCmd.Execute((int)((RadioButton)sender).Content);
+        }
+
+        /// <summary>
         /// A Popup does not follow its owner window when it moves, so moving the board closes the
         /// popups instead of leaving them behind.
         /// </summary>
