@@ -37,6 +37,21 @@ namespace FourteenOne.Tests
 		}
 
 		[Fact]
+		public void ListHelpersRefillAndPickDistinctItems()
+		{
+			var list = new List<int> { 9 };
+			list.Initialize(2, 7);
+			Assert.Equal(new[] { 7, 7 }, list);
+
+			var source = new List<int> { 1, 2, 3 };
+			var picked = source.PickRandom(3);
+			picked.Sort();
+			Assert.Equal(source, picked);
+			Assert.Throws<ArgumentOutOfRangeException>(() => source.PickRandom(4));
+			Assert.False(source.TrueForAllIndex((x, i) => i < 2));
+		}
+
+		[Fact]
 		public void ArrayHelpersFilterFillAndScale()
 		{
 			Array mixed = new object[] { 1, "two", 3 };
