@@ -146,16 +146,7 @@ namespace FourteenOneEngine
 
         private void NewMatchCmdExecute()
         {
-            MessageBoxResult result = MessageBoxResult.OK;
-
-            // Same warning as when loading a match over unsaved data.
-            if (CompletedRacks > 0 && HasUnsavedMatchData)
-            {
-                result = MessageBox.Show("The current match contains unsaved data. If you start a new match now, this data will be lost. Are you sure you want to proceed?",
-                    "Unsaved data", MessageBoxButton.OKCancel, MessageBoxImage.Exclamation, MessageBoxResult.Cancel);
-            }
-
-            if (result == MessageBoxResult.OK)
+            if (UserAcceptsLosingUnsavedData("start a new match"))
             {
                 _matchElements = new Stack<MatchElement>();
                 _redoStack = new Stack<Redoable>();
@@ -572,19 +563,27 @@ namespace FourteenOneEngine
         private bool LoadMatchCmdCanExecute(object param) => ObservedMatch == null;
 
 
-        private void LoadMatchCmdExecute()
+        /// <summary>
+        /// The warning appears only when at least one rack is complete and there is unsaved data.
+        /// Otherwise the action goes ahead without asking.
+        /// </summary>
+        private bool UserAcceptsLosingUnsavedData(string action)
         {
             MessageBoxResult result = MessageBoxResult.OK;
 
-            // The warning appears only when at least one rack is complete and there is unsaved
-            // data. Otherwise the dialog opens without asking.
             if (CompletedRacks > 0 && HasUnsavedMatchData)
             {
-                result = MessageBox.Show("The current match contains unsaved data. If you load another match now, this data will be lost. Are you sure you want to proceed?",
+                result = MessageBox.Show($"The current match contains unsaved data. If you {action} now, this data will be lost. Are you sure you want to proceed?",
                     "Unsaved data", MessageBoxButton.OKCancel, MessageBoxImage.Exclamation, MessageBoxResult.Cancel);
             }
 
-            if (result == MessageBoxResult.OK)
+            return result == MessageBoxResult.OK;
+        }
+
+
+        private void LoadMatchCmdExecute()
+        {
+            if (UserAcceptsLosingUnsavedData("load another match"))
             {
                 OpenFileDialog dlg = new OpenFileDialog
                 {
