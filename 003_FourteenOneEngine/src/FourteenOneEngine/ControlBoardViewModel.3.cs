@@ -397,7 +397,7 @@ namespace FourteenOneEngine
         private void OpponentDidntWarnCmdExecute() => RecordRackEvent(new RackEvent(PlayEventType.OPPONENT_DIDNT_WARN, PlayerPlaying.Value));
 
 
-        private bool AdjustmentCmdCanExecute(object parameter) => MatchStarted && !MatchEnded;
+        private bool AdjustmentCmdCanExecute(object parameter) => MatchStarted && !MatchEnded && !LagWasJustDone;
 
 
         /// <summary>

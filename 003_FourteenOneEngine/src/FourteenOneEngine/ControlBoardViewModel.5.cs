@@ -28,14 +28,15 @@ namespace FourteenOneEngine
             // A rack counts as completed if it has ended, or whenever HasRackJustEnded() is true.
             // That call takes no rack, so it applies to every rack tested.
             CompletedRacks = AllMatchElements.Count(me => (me is Rack) && ((me as Rack).HasEnded || HasRackJustEnded()));
-            // True only after the breakshot decision and before the match ends, and then only when
-            // no rack is in play, a rack has just ended, or a player has enough points.
-            IsOutOfNormalRackAction = BreakshotDecisionMade && (!IsInRack || HasRackJustEnded() || OnePlayerHasEnoughPoints()) && !MatchEnded;
             IsScoreFinal = MatchEnded;
 
             var totalScoreChange = AllMatchElements.Select(e => e.GetScoreChange()).Sum();
             PlayerVm_1.CurrentScore = totalScoreChange.ForPlayer1;
             PlayerVm_2.CurrentScore = totalScoreChange.ForPlayer2;
+            // True only after the breakshot decision and before the match ends, and then only when
+            // no rack is in play, a rack has just ended, or a player has enough points;
+            // it reads CurrentScore, so it stays after the score assignments above.
+            IsOutOfNormalRackAction = BreakshotDecisionMade && (!IsInRack || HasRackJustEnded() || OnePlayerHasEnoughPoints()) && !MatchEnded;
             // A missing GoingTo counts as 0, so PlayingFor then shows the negated score. For
             // example, GoingTo 150 and score 37 gives 113; no target and score 37 gives -37.
             PlayerVm_1.PlayingFor = PlayerVm_1.GoingTo.GetValueOrDefault() - totalScoreChange.ForPlayer1;

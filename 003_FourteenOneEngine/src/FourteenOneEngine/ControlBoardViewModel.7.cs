@@ -85,7 +85,8 @@ namespace FourteenOneEngine
             {
                 if (IsInRack)
                 {
-                    if (HasRackJustEnded())
+                    // Only the RACK_ENDS event that NextRackCmdExecute recorded opens a new rack.
+                    if (redoRackEvent.EventType == PlayEventType.RACK_ENDS)
                     {
                         CurrentRack.AddEvent(redoRackEvent);
                         // The new Rack is numbered one past the count of existing Racks, so with
