@@ -352,10 +352,17 @@ namespace FourteenOneEngine
 
         /// <summary>
         /// Choosing a board in a scoreboard row opens it in place of that row's previous board.
+        /// A row's box, when first shown, selects the board already open in that row: the window
+        /// stays as it is.
         /// </summary>
         private void BoardComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            ((ScoreboardViewModel)((ComboBox)sender).DataContext).ChangeBoardCmd.Execute(e);
+            var scoreboardVm = (ScoreboardViewModel)((ComboBox)sender).DataContext;
+            if (e.RemovedItems.Count == 0 && scoreboardVm.ScoreboardWindow != null)
+            {
+                return;
+            }
+            scoreboardVm.ChangeBoardCmd.Execute(e);
         }
 
         /// <summary>

@@ -323,6 +323,7 @@ namespace FourteenOneEngine
 
             RestoreMatchStateObject(match);
             ProcessAfterAction(preserveRedoStack: true);
+            SendMatchState();
             // Reset after ProcessAfterAction, which sets it, because the match now matches the
             // file.
             HasUnsavedMatchData = false;

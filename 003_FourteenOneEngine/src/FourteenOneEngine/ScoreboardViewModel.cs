@@ -235,7 +235,8 @@ namespace FourteenOneEngine {
 		// ScreenshotFilePath several paragraphs from now when RemovalRequested() is executed.
 		// so we'll do this preemptively
 		this.SelectedDescriptor = null;
-		_scoreboardWindow.Close ();
+		// The board's SelectionChanged may already have closed the window on that change.
+		_scoreboardWindow?.Close ();
 	    }
 
 	    // Let our owner decide what to do about this.
