@@ -63,8 +63,8 @@ namespace FourteenOneEngine
                 {
                     var previousRack = PreviousRack;
                     // The current rack has no events, so it is discarded, and undo moves on to the
-                    // last event of the rack before it. Redo later opens a new rack again through
-                    // HasRackJustEnded.
+                    // last event of the rack before it. Redoing that event, the RACK_ENDS that
+                    // NextRackCmdExecute recorded, opens the new rack again.
                     _matchElements.Pop();
 
                     var rackEvent = previousRack.RemoveEvent();
