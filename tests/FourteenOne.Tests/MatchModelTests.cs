@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using FourteenOneEngine;
 using FourteenOneEngine.MatchElements;
 using FourteenOneEngine.Serialization;
@@ -128,6 +131,20 @@ namespace FourteenOne.Tests
 			Assert.Equal(PlayerPositionTag.TWO, redo.Player);
 			Assert.Equal(redo.ToString(), state.RedoableElements[0].ToString());
 			Assert.IsType<Rack>(copy.RedoableElements[1]);
+
+			var interest = serializer.DeserializeDiscoveryInfo(serializer.SerializeDiscoveryInfo(new InterestInfo { IsInterested = true, CreationTime = start }));
+			Assert.True(interest.IsInterested);
+			Assert.Equal(start, interest.CreationTime);
+
+			// Bytes that hold anything but the program's own kinds of data are refused.
+			byte[] foreign;
+			using (var stream = new MemoryStream())
+			{
+				new BinaryFormatter().Serialize(stream, new Version(1, 2));
+				foreign = stream.ToArray();
+			}
+			Assert.Throws<SerializationException>(() => serializer.DeserializeMatchState(foreign));
+			Assert.Throws<SerializationException>(() => serializer.DeserializeDiscoveryInfo(foreign));
 		}
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using FourteenOneEngine;
 using FourteenOneEngine.MatchElements;
 using FourteenOneEngine.Serialization;
@@ -58,6 +59,12 @@ namespace FourteenOne.Tests
 			File.WriteAllText(garbage, "not a match");
 			Assert.Equal(LoadingResult.ErrorDeserializing, _manager.LoadMatch(garbage, out MatchState unreadable));
 			Assert.Null(unreadable);
+
+			string foreign = Path.Combine(_folder, "foreign.dat");
+			using (var stream = File.Create(foreign))
+				new BinaryFormatter().Serialize(stream, new Version(1, 2));
+			Assert.Equal(LoadingResult.ErrorDeserializing, _manager.LoadMatch(foreign, out MatchState refused));
+			Assert.Null(refused);
 		}
 
 		[Fact]

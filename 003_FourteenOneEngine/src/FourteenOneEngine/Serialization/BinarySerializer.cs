@@ -29,7 +29,7 @@ namespace FourteenOneEngine.Serialization
         public MatchState DeserializeMatchState(byte[] byteArray)
         {
             MatchState state = null;
-            var bf = new BinaryFormatter();
+            var bf = new BinaryFormatter { Binder = new KnownTypesBinder() };
 
             using (MemoryStream ms = new MemoryStream(byteArray))
             {
@@ -58,7 +58,7 @@ namespace FourteenOneEngine.Serialization
         public InterestInfo DeserializeDiscoveryInfo(byte[] byteArray)
         {
             InterestInfo info = null;
-            var bf = new BinaryFormatter();
+            var bf = new BinaryFormatter { Binder = new KnownTypesBinder() };
 
             using (MemoryStream ms = new MemoryStream(byteArray))
             {

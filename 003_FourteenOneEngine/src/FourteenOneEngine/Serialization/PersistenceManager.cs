@@ -45,7 +45,7 @@ namespace FourteenOneEngine.Serialization
                 {
                     using (Stream stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read))
                     {
-                        var fmt = new BinaryFormatter();
+                        var fmt = new BinaryFormatter { Binder = new KnownTypesBinder() };
                         state = fmt.Deserialize(stream) as AppState;
                         stream.Close();
                     }
@@ -106,7 +106,7 @@ namespace FourteenOneEngine.Serialization
                 {
                     using (Stream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read))
                     {
-                        var fmt = new BinaryFormatter();
+                        var fmt = new BinaryFormatter { Binder = new KnownTypesBinder() };
                         state = fmt.Deserialize(stream) as MatchState;
                         stream.Close();
                     }
