@@ -15,13 +15,15 @@ namespace FourteenOneEngine.ScoreBoards
 
         private DateTime creationTime = DateTime.Now;
         private DateTime lastResizeTime = DateTime.Now;
+        private volatile bool closed;
 
         public FullScreenBoard()
         {
             this.InitializeComponent();
+            Closed += (sender, e) => closed = true;
             Task.Factory.StartNew(() =>
             {
-                while (true)
+                while (!closed)
                 {
                     Thread.Sleep(500);
 

@@ -29,6 +29,8 @@ namespace Scoreboard.App
 
 		private DateTime _dtTimeHide = DateTime.Now;
 
+		private volatile Boolean _closed;
+
 		public ScoreboardWindow()
 		{
 
@@ -36,6 +38,7 @@ namespace Scoreboard.App
 
 			// This polling loop runs on a pool thread for the window's lifetime and touches the UI
 			// only through the Dispatcher.
+			Closed += ( sender, e ) => _closed = true;
 			Task.Factory.StartNew( new Action( _HideThread ));
 		}
 
@@ -80,7 +83,7 @@ namespace Scoreboard.App
 		private void _HideThread()
 		{
 
-			while( true )
+			while( !_closed )
 			{
 				// The loop checks twice a second. Once the icon is visible and no resize has
 				// happened for over half a second, a screenshot is requested.

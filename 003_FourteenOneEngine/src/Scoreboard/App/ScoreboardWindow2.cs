@@ -26,9 +26,12 @@ namespace Scoreboard.App
 
         private bool contentLoaded;
 
+        private volatile bool closed;
+
         public ScoreboardWindow2()
         {
             InitializeComponent();
+            Closed += (sender, e) => closed = true;
             Task.Factory.StartNew(new Action(WatchForResizeEnd));
         }
 
@@ -70,7 +73,7 @@ namespace Scoreboard.App
 
         private void WatchForResizeEnd()
         {
-            while (true)
+            while (!closed)
             {
                 Thread.Sleep(500);
                 bool overlayVisible = Dispatcher.Invoke(() => OverlayGrid.Visibility == Visibility.Visible);
