@@ -73,6 +73,8 @@ public sealed partial class LocalAreaNetworkControl
     /// </summary>
     private void BroadcastNegativeInterest()
     {
+        UdpClient udpClientRequest = null;
+
         try
         {
             InterestInfo interestInfo =
@@ -85,7 +87,7 @@ public sealed partial class LocalAreaNetworkControl
 
             var interestInfoByteArray = _incommingDataSerializer.PreparePacket(interestInfo);
 
-            var udpClientRequest =
+            udpClientRequest =
                 new UdpClient(AddressFamily.InterNetwork);
 
             var endpointBroadcastRequest =
@@ -123,6 +125,13 @@ public sealed partial class LocalAreaNetworkControl
                     }
                 });
         }
+        finally
+        {
+            if (udpClientRequest != null)
+            {
+                udpClientRequest.Close();
+            }
+        }
     }
 
     /// <summary>
@@ -155,8 +164,22 @@ public sealed partial class LocalAreaNetworkControl
                     var endpointBroadcastRequest =
                         new IPEndPoint(IPAddress.Broadcast, 8889);
 
-                    udpClientRequest.Send(interestInfoByteArray, interestInfoByteArray.Length,
-                        endpointBroadcastRequest);
+                    try
+                    {
+                        udpClientRequest.Send(interestInfoByteArray, interestInfoByteArray.Length,
+                            endpointBroadcastRequest);
+                    }
+                    catch (Exception ex)
+                    {
+                        // One failed announcement is logged; the next one follows after the usual pause
+                        Trace.WriteLine(string.Format("[At {0}: ConductClientSearch()] NOT SENT > Error {1}{2}", DateTime.Now, Environment.NewLine, ex.ToString()));
+
+                        udpClientRequest.Close();
+
+                        Thread.Sleep(10000);
+
+                        continue;
+                    }
 
                     udpClientRequest.Close();
 
@@ -257,7 +280,19 @@ public sealed partial class LocalAreaNetworkControl
 
                     if (_isServerStarted)
                     {
-                        var interestInfo = _incommingDataSerializer.ReadPacket(streamReceived);
+                        InterestInfo interestInfo;
+
+                        try
+                        {
+                            interestInfo = _incommingDataSerializer.ReadPacket(streamReceived);
+                        }
+                        catch (Exception ex)
+                        {
+                            // A datagram that is no interest packet is logged and skipped
+                            Trace.WriteLine(string.Format("[At {0}: ConductServerSearch()] SKIPPED > Error {1}{2}", DateTime.Now, Environment.NewLine, ex.ToString()));
+
+                            continue;
+                        }
 
                         interestInfo.IPAddress = endpoint.Address;
 
@@ -309,7 +344,7 @@ public sealed partial class LocalAreaNetworkControl
         }
         catch (Exception ex)
         {
-            Trace.WriteLine(string.Format("[At {0}] > Error {0}{1}", Environment.NewLine, ex.ToString()));
+            Trace.WriteLine(string.Format("[At {0}] > Error {1}{2}", DateTime.Now, Environment.NewLine, ex.ToString()));
 
             _dispatcher.BeginInvoke((Action)
                 delegate
@@ -363,9 +398,11 @@ public sealed partial class LocalAreaNetworkControl
                         tcpListener.Start();
                     }
 
+                    TcpClient tcpClient = null;
+
                     try
                     {
-                        TcpClient tcpClient = tcpListener.AcceptTcpClient();
+                        tcpClient = tcpListener.AcceptTcpClient();
 
                         ipAddress = (tcpClient.Client.RemoteEndPoint as IPEndPoint)?.Address.ToString();
 
@@ -432,6 +469,13 @@ public sealed partial class LocalAreaNetworkControl
                             });
 
                         continue;
+                    }
+                    finally
+                    {
+                        if (tcpClient != null)
+                        {
+                            tcpClient.Close();
+                        }
                     }
                 }
 

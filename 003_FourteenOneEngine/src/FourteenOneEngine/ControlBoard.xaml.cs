@@ -60,12 +60,16 @@ namespace FourteenOneEngine
 
         /// <summary>
         /// Saves the current background, shows the warning brush for 700 ms, then restores the
-        /// saved one.
+        /// saved one. A box that is already flashing keeps the flash it has.
         /// </summary>
         private void FlashErrorTextBox(TextBox txt)
         {
+            var warningBrush = FindResource("lightWarningColor") as SolidColorBrush;
+            if (txt.Background == warningBrush)
+                return;
+
             var bkgrdBrush = txt.Background;
-            txt.Background = FindResource("lightWarningColor") as SolidColorBrush;
+            txt.Background = warningBrush;
 
             TaskFactory taskFactory = new TaskFactory();
             taskFactory.StartNew(() =>

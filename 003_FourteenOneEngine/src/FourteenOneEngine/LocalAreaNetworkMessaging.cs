@@ -174,7 +174,18 @@ namespace FourteenOneEngine
 
                         udpClient = new UdpClient(AddressFamily.InterNetwork);
                         IPEndPoint directedEndPoint = new IPEndPoint(IPAddress.Broadcast, DISCOVERY_PORT);
-                        udpClient.Send(requestData, requestData.Length, directedEndPoint);
+                        try
+                        {
+                            udpClient.Send(requestData, requestData.Length, directedEndPoint);
+                        }
+                        catch (Exception ex)
+                        {
+                            // One failed announcement is only logged, the next one follows after the usual pause
+                            System.Diagnostics.Trace.WriteLine(string.Format("LocalAreaNetworkMessaging.RunInterestAdvertising: Interest not advertised on exception: {0}{1}", Environment.NewLine, ex.ToString()));
+                            udpClient.Close();
+                            Thread.Sleep(INTEREST_ADVERTISEMENT_PAUSE_MS);
+                            continue;
+                        }
                         udpClient.Close();
                         _mainDispatcher.BeginInvoke(new Action(() => { InterestBroadcasted?.Invoke(discoveryInfo); }));
                         System.Diagnostics.Trace.WriteLine(string.Format("{0}.{1}: Advertised interest at {2}", nameof(LocalAreaNetworkMessaging), nameof(RunInterestAdvertising), discoveryInfo.CreationTime));
@@ -203,6 +214,8 @@ namespace FourteenOneEngine
         /// </summary>
         private void AdvertiseEndOfInterest()
         {
+            UdpClient udpClient = null;
+
             try
             {
                 InterestInfo discoveryInfo = new InterestInfo();
@@ -210,7 +223,7 @@ namespace FourteenOneEngine
                 discoveryInfo.CreationTime = DateTime.Now;
                 byte[] requestData = _binSerializer.SerializeDiscoveryInfo(discoveryInfo);
 
-                UdpClient udpClient = new UdpClient(AddressFamily.InterNetwork);
+                udpClient = new UdpClient(AddressFamily.InterNetwork);
                 IPEndPoint directedEndPoint = new IPEndPoint(IPAddress.Broadcast, DISCOVERY_PORT);
                 udpClient.Send(requestData, requestData.Length, directedEndPoint);
                 udpClient.Close();
@@ -221,6 +234,11 @@ namespace FourteenOneEngine
             {
                 System.Diagnostics.Trace.WriteLine(string.Format("LocalAreaNetworkMessaging.AdvertiseEndOfInterest: End of interest caused exception: {0}{1}", Environment.NewLine, ex.ToString()));
                 _mainDispatcher.BeginInvoke(new Action(() => { EndOfInterestAdvertisingError?.Invoke(); }));
+            }
+            finally
+            {
+                if (udpClient != null)
+                    udpClient.Close();
             }
         }
 
@@ -264,7 +282,17 @@ namespace FourteenOneEngine
 
                         if (_doDiscover)
                         {                           
-                            InterestInfo info = _binSerializer.DeserializeDiscoveryInfo(requestData);                           
+                            InterestInfo info;
+                            try
+                            {
+                                info = _binSerializer.DeserializeDiscoveryInfo(requestData);
+                            }
+                            catch (Exception ex)
+                            {
+                                // A datagram that is no interest info is only logged and skipped
+                                System.Diagnostics.Trace.WriteLine(string.Format("LocalAreaNetworkMessaging.RunDiscovery: Datagram skipped on exception: {0}{1}", Environment.NewLine, ex.ToString()));
+                                continue;
+                            }
                             info.IpAddfressFrom = endPoint.Address;
 
                             if (!Dns.GetHostEntry(Dns.GetHostName()).AddressList.FirstOrDefault(ip => ip.AddressFamily == AddressFamily.InterNetwork).Equals(info.IpAddfressFrom))
@@ -325,10 +353,11 @@ namespace FourteenOneEngine
                         // make sure we are sending to the requested IP
                         if (interestInfo == null || (interestInfo == localClosureItem))
                         {
+                            TcpClient client = null;
                             try
                             {
                                 IPEndPoint targetAddress = new IPEndPoint(localClosureItem.IpAddfressFrom, DATA_PORT);
-                                TcpClient client = new TcpClient(AddressFamily.InterNetwork);
+                                client = new TcpClient(AddressFamily.InterNetwork);
                                 client.Connect(targetAddress);
                                 int bytesSent = client.Client.Send(requestData, requestData.Length, SocketFlags.None);
                                 client.Close();
@@ -339,6 +368,11 @@ namespace FourteenOneEngine
                             {
                                 System.Diagnostics.Trace.WriteLine(string.Format("LocalAreaNetworkMessaging.SendMatchState: Exception on sending match state: {0}{1}", Environment.NewLine, ex.ToString()));
                                 _mainDispatcher.BeginInvoke(new Action(() => { MatchStateSendingError?.Invoke(localClosureItem.IpAddfressFrom.ToString()); }));
+                            }
+                            finally
+                            {
+                                if (client != null)
+                                    client.Close();
                             }
                         }
                     }
@@ -372,9 +406,10 @@ namespace FourteenOneEngine
                             tcpListener.Start();
                         }
 
+                        TcpClient client = null;
                         try
                         {
-                            TcpClient client = tcpListener.AcceptTcpClient();
+                            client = tcpListener.AcceptTcpClient();
                             remoteIpAddress = (client.Client.RemoteEndPoint as IPEndPoint)?.Address.ToString();
                             remoteIpAddressFamily = (client.Client.RemoteEndPoint as IPEndPoint)?.AddressFamily.ToString();
                             if (_doAdvertiseInterest)
@@ -410,6 +445,11 @@ namespace FourteenOneEngine
                         {
                             System.Diagnostics.Trace.WriteLine(string.Format("LocalAreaNetworkMessaging.RunMatchStateListener: Exception on receiving match state: {0}{1}", Environment.NewLine, ex.ToString()));
                             _mainDispatcher.BeginInvoke(new Action(() => { MatchStateReceivingError?.Invoke(remoteIpAddress + "/" + remoteIpAddressFamily, matchId); }));
+                        }
+                        finally
+                        {
+                            if (client != null)
+                                client.Close();
                         }
                     }
                     else

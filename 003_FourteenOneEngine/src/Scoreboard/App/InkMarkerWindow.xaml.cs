@@ -58,6 +58,7 @@ namespace Scoreboard.App
 				canvasGrid.Children.Remove( line );
 
 			_ellipses.Clear();
+			_lines.Clear();
 		}
 
 		/// <summary>
