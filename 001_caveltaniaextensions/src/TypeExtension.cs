@@ -20,8 +20,10 @@ namespace ca.veltania.extensions
 			else if (type.IsGenericType)
 			{
 				StringBuilder compactNameBuilder = new StringBuilder();
-				// Removes the backtick arity suffix: "Dictionary`2" becomes "Dictionary".
-				compactNameBuilder.Append(type.Name, 0, type.Name.IndexOf('`'));
+				// Removes the backtick arity suffix: "Dictionary`2" becomes "Dictionary". A type nested
+				// in a generic one, such as List<int>.Enumerator, has none and keeps its whole name.
+				int arityIndex = type.Name.IndexOf('`');
+				compactNameBuilder.Append(type.Name, 0, arityIndex < 0 ? type.Name.Length : arityIndex);
 				compactNameBuilder.Append('<');
 				// Arguments recurse, so nested generics read e.g. "List<List<Int32>>".
 				compactNameBuilder.Append(string.Join(", ", type.GetGenericArguments().Select(x => x.CompactName())));

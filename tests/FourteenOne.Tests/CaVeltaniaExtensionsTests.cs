@@ -29,6 +29,7 @@ namespace FourteenOne.Tests
 		{
 			Assert.Equal("List<List<Int32>>", typeof(List<List<int>>).CompactName());
 			Assert.Equal("Dictionary<String, Int32[][]>", typeof(Dictionary<string, int[][]>).CompactName());
+			Assert.Equal("Enumerator<Int32>", typeof(List<int>.Enumerator).CompactName());
 		}
 
 		[Fact]
