@@ -22,8 +22,10 @@ namespace io.veltania.extensions
 			}
 
 			var sb = new StringBuilder();
-			// Strips the generic arity suffix, e.g. "List`1" becomes "List".
-			sb.Append(type.Name.Substring(0, type.Name.IndexOf('`')));
+			// Strips the generic arity suffix, e.g. "List`1" becomes "List". A type nested in a
+			// generic one, such as List<int>.Enumerator, has none and keeps its whole name.
+			int arityIndex = type.Name.IndexOf('`');
+			sb.Append(arityIndex < 0 ? type.Name : type.Name.Substring(0, arityIndex));
 			sb.Append("<");
 			sb.Append(string.Join(", ", type.GetGenericArguments().Select(t => t.CompactName())));
 			sb.Append(">");

@@ -14,6 +14,7 @@ namespace FourteenOne.Tests
 		{
 			Assert.Equal("List<List<Int32>>", typeof(List<List<int>>).CompactName());
 			Assert.Equal("Int32[][]", typeof(int[][]).CompactName());
+			Assert.Equal("KeyCollection<String, Int32>", typeof(Dictionary<string, int>.KeyCollection).CompactName());
 			Assert.Null(typeof(DayOfWeek).GetEnumValues<int>());
 		}
 
