@@ -131,8 +131,8 @@ namespace ca.veltania.wpf.Controls
 
         private void AutoCompleteTextBoxUserControl_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            // This runs on every key press, not just arrows.
-            if (e.IsDown)
+            // Only the Down arrow moves the selection.
+            if (e.Key == Key.Down)
                 HandleUpArrowDownArrowKeyPressed();
 
         }

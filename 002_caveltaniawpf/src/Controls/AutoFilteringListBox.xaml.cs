@@ -47,6 +47,8 @@ namespace ca.veltania.wpf.Controls
       public AutoFilteringListBox()
       {
          InitializeComponent();
+         // Each control gets its own list, so items added to one never show in another.
+         SetCurrentValue(UnfilteredItemsProperty, new List<AutoFilteringListBoxItem>());
       }
 
       public static DependencyProperty InputTextBoxStyleProperty;
@@ -153,10 +155,9 @@ namespace ca.veltania.wpf.Controls
 
             // ItemsCountText is a format string. {0} gets the count, and {1} gets "s" only when
             // the count is above one, so "{0} item{1}" gives "1 item", "3 items" and "0 item". A
-            // null format throws, so it must be set before items or search text arrive. The label
-            // is set before the limit check, so it shows the true count even when the list is
-            // hidden.
-            ItemsCountLabel.Content = string.Format(ItemsCountText, filteredCount, filteredCount > 1 ? "s" : string.Empty);
+            // null format gives an empty label. The label is set before the limit check, so it
+            // shows the true count even when the list is hidden.
+            ItemsCountLabel.Content = string.Format(ItemsCountText ?? string.Empty, filteredCount, filteredCount > 1 ? "s" : string.Empty);
             // A null limit shows any number of items. The check is strictly greater, so with a
             // limit of 50, 50 matches are shown and 51 are replaced by the message.
             if (MaximumShownItemCount != null && filteredList.Count() > MaximumShownItemCount)
@@ -166,7 +167,7 @@ namespace ca.veltania.wpf.Controls
                ItemsList.ItemsSource = new List<AutoFilteringListBoxItem>();
                MessageLabel.Visibility = Visibility.Visible;
                // {0} in TooManyItemsMessage receives the match count.
-               MessageLabel.Content = string.Format(TooManyItemsMessage, filteredList.Count());
+               MessageLabel.Content = string.Format(TooManyItemsMessage ?? string.Empty, filteredList.Count());
                return;
             }
 
@@ -189,14 +190,14 @@ namespace ca.veltania.wpf.Controls
          {
             var totalItemCount = UnfilteredItems.Count();
 
-            ItemsCountLabel.Content = string.Format(ItemsCountText, totalItemCount, totalItemCount > 1 ? "s" : string.Empty);
+            ItemsCountLabel.Content = string.Format(ItemsCountText ?? string.Empty, totalItemCount, totalItemCount > 1 ? "s" : string.Empty);
 
             if (MaximumShownItemCount != null && UnfilteredItems.Count() > MaximumShownItemCount)
             {
                ItemsList.Visibility = Visibility.Collapsed;
                ItemsList.ItemsSource = new List<AutoFilteringListBoxItem>();
                MessageLabel.Visibility = Visibility.Visible;
-               MessageLabel.Content = string.Format(TooManyItemsMessage, UnfilteredItems.Count());
+               MessageLabel.Content = string.Format(TooManyItemsMessage ?? string.Empty, UnfilteredItems.Count());
                return;
             }
 

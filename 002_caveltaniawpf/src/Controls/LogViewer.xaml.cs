@@ -46,8 +46,8 @@ namespace ca.veltania.wpf.Controls
       }
 
       /// <summary>
-      /// Detaching the old collection stops its changes from driving this viewer. Replacing the
-      /// collection does not update Count; Count catches up on the new collection's first change.
+      /// Detaching the old collection stops its changes from driving this viewer. Count takes the
+      /// new collection's count at once.
       /// </summary>
       private static void OnLogEntriesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
       {
@@ -62,6 +62,7 @@ namespace ca.veltania.wpf.Controls
          {
             var newCollection = (ObservableCollection<LogEntry>)e.NewValue;
             newCollection.CollectionChanged += logViewer.OnLogEntriesCollectionChanged;
+            logViewer.Count = newCollection.Count;
          }
       }
 

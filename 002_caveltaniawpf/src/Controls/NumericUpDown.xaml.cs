@@ -239,8 +239,9 @@ public partial class NumericUpDown : UserControl
     }
 
     /// <summary>
-    /// Clamps out-of-range values, e.g. 120 with Maximum 100 becomes 100. Setting Value from inside
-    /// coercion re-enters this callback with an in-range value, so it does not recurse further.
+    /// Clamps out-of-range values, e.g. 120 with Maximum 100 becomes 100. SetCurrentValue from
+    /// inside coercion re-enters this callback with an in-range value, so it does not recurse
+    /// further, and it keeps a binding on Value in place.
     /// </summary>
     private static object HandleValueCoerced(DependencyObject sender, object basevalue)
     {
@@ -254,7 +255,7 @@ public partial class NumericUpDown : UserControl
                 SystemSounds.Beep.Play();
             }
             value = nud.Maximum;
-            nud.Value = nud.Maximum;
+            nud.SetCurrentValue(ValueProperty, nud.Maximum);
         }
         else if (value < nud.Minimum)
         {
@@ -263,7 +264,7 @@ public partial class NumericUpDown : UserControl
                 SystemSounds.Beep.Play();
             }
             value = nud.Minimum;
-            nud.Value = nud.Minimum;
+            nud.SetCurrentValue(ValueProperty, nud.Minimum);
         }
         return value;
     }
@@ -281,16 +282,16 @@ public partial class NumericUpDown : UserControl
     /// <summary>
     /// Wired to LostFocus, not TextChanged: the text commits only when focus leaves. Non-integer
     /// text keeps the old Value, and the box is always rewritten with the coerced Value. Text that
-    /// matches the pattern but exceeds the long range makes Convert.ToInt64 throw.
+    /// matches the pattern but exceeds the long range keeps the old Value too.
     /// </summary>
     private void HandleTextChanged(object sender, RoutedEventArgs e)
     {
         this._firstTimeLoading = true;
         var view = (TextBox)sender;
 
-        if (this._integerRegex.IsMatch(view.Text))
+        if (this._integerRegex.IsMatch(view.Text) && long.TryParse(view.Text, out long typedValue))
         {
-            this.Value = Convert.ToInt64(view.Text);
+            this.Value = typedValue;
         }
         view.Text = this.Value.ToString();
 
@@ -345,19 +346,19 @@ public partial class NumericUpDown : UserControl
     /// <summary>
     /// Moves only when the result stays within Maximum, otherwise Value is left unchanged; e.g.
     /// Value 95, Step 10, Maximum 100 stays 95. IncreaseActionCalled is raised even when Value did
-    /// not change. The sum or product can overflow long before the comparison, e.g. near
+    /// not change. The sum or product is compared as a decimal, so it cannot wrap near
     /// long.MaxValue.
     /// </summary>
     private void CalculateValue_Positive()
     {
         if (this.JumpType == UpDownJumpType.Addition)
         {
-            if (this.Value + this.Step <= this.Maximum)
+            if ((decimal)this.Value + this.Step <= this.Maximum)
             {
                 this.Value += Step;
             }
         }
-        else if (this.JumpType == UpDownJumpType.Multiplication && this.Value * this.Step <= this.Maximum)
+        else if (this.JumpType == UpDownJumpType.Multiplication && (decimal)this.Value * this.Step <= this.Maximum)
         {
             this.Value *= Step;
         }

@@ -39,8 +39,9 @@ namespace ca.veltania.wpf.Converters
 
         public object Convert(Object[] values, Type targetType, Object parameter, System.Globalization.CultureInfo culture)
         {
-            // Anything other than exactly two values, or an unset Type, gives UnsetValue.
-            if (values == null || values.Length != 2 || !_type.HasValue)
+            // Anything other than exactly two values, a value not yet resolved, or an unset Type,
+            // gives UnsetValue.
+            if (values == null || values.Length != 2 || !_type.HasValue || values[0] == DependencyProperty.UnsetValue || values[1] == DependencyProperty.UnsetValue)
                 return DependencyProperty.UnsetValue;
 
             double value = System.Convert.ToDouble(values[0]);

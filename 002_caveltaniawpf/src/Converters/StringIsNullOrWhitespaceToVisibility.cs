@@ -21,9 +21,8 @@ namespace ca.veltania.wpf.Converters
             if (targetType != typeof(Visibility))
                 throw new Exception(String.Format("The {0} does not support the target type {1}", GetType().FullName, typeof(Visibility).FullName));
 
-            // Null also fails this test, so a null bound string throws instead of counting as
-            // blank.
-            if (!(value is String))
+            // Null counts as blank text; any other non-string throws.
+            if (value != null && !(value is String))
                 throw new Exception(String.Format("The {0} does not support the value type {1}", GetType().FullName, parameter));
 
             String s = value as String;
@@ -31,16 +30,16 @@ namespace ca.veltania.wpf.Converters
             // The parameter must be one of the four mode strings, matched exactly. Any other value
             // falls through to the exception at the end.
             if (((String)parameter) == "CollapsedIsVisibleOtherwise")
-                return String.IsNullOrWhiteSpace(s) ? Visibility.Visible : Visibility.Collapsed;
-
-            if (((String)parameter) == "HiddenIsVisibleOtherwise")
-                return String.IsNullOrWhiteSpace(s) ? Visibility.Visible : Visibility.Hidden;
-
-            if (((String)parameter) == "VisibleIsCollapsedOtherwise")
                 return String.IsNullOrWhiteSpace(s) ? Visibility.Collapsed : Visibility.Visible;
 
-            if (((String)parameter) == "VisibleIsHiddenOtherwise")
+            if (((String)parameter) == "HiddenIsVisibleOtherwise")
                 return String.IsNullOrWhiteSpace(s) ? Visibility.Hidden : Visibility.Visible;
+
+            if (((String)parameter) == "VisibleIsCollapsedOtherwise")
+                return String.IsNullOrWhiteSpace(s) ? Visibility.Visible : Visibility.Collapsed;
+
+            if (((String)parameter) == "VisibleIsHiddenOtherwise")
+                return String.IsNullOrWhiteSpace(s) ? Visibility.Visible : Visibility.Hidden;
 
             throw new Exception(String.Format("The {0} does not support the conversion parameter {1}", GetType().FullName, parameter as String));
         }
@@ -52,9 +51,9 @@ namespace ca.veltania.wpf.Converters
 
 
         /// <summary>
-        /// The multi form treats the values as blank only if every one is a string that is null or
-        /// whitespace. Any non-string, including UnsetValue, makes them count as not blank. With no
-        /// values, they count as blank.
+        /// The multi form treats the values as blank only if every one is null or a string that is
+        /// whitespace. Any other non-string, including UnsetValue, makes them count as not blank.
+        /// With no values, they count as blank.
         /// </summary>
         public Object Convert(object[] values, Type targetType, Object parameter, System.Globalization.CultureInfo culture)
         {
@@ -62,16 +61,16 @@ namespace ca.veltania.wpf.Converters
                 throw new Exception(String.Format("The {0} does not support the target type {1}", GetType().FullName, typeof(Visibility).FullName));
 
             if (((String)parameter) == "CollapsedIsVisibleOtherwise")
-                return (values.All(v => v is String && String.IsNullOrWhiteSpace(v as String)) ? Visibility.Visible : Visibility.Collapsed);
+                return (values.All(v => (v == null || v is String) && String.IsNullOrWhiteSpace(v as String)) ? Visibility.Collapsed : Visibility.Visible);
 
             if (((String)parameter) == "HiddenIsVisibleOtherwise")
-                return (values.All(v => v is String && String.IsNullOrWhiteSpace(v as String)) ? Visibility.Visible : Visibility.Hidden);
+                return (values.All(v => (v == null || v is String) && String.IsNullOrWhiteSpace(v as String)) ? Visibility.Hidden : Visibility.Visible);
 
             if (((String)parameter) == "VisibleIsCollapsedOtherwise")
-                return (values.All(v => v is String && String.IsNullOrWhiteSpace(v as String)) ? Visibility.Collapsed : Visibility.Visible);
+                return (values.All(v => (v == null || v is String) && String.IsNullOrWhiteSpace(v as String)) ? Visibility.Visible : Visibility.Collapsed);
 
             if (((String)parameter) == "VisibleIsHiddenOtherwise")
-                return (values.All(v => v is String && String.IsNullOrWhiteSpace(v as String)) ? Visibility.Hidden : Visibility.Visible);
+                return (values.All(v => (v == null || v is String) && String.IsNullOrWhiteSpace(v as String)) ? Visibility.Visible : Visibility.Hidden);
 
             throw new Exception(String.Format("The {0} does not support the conversion parameter {1}", GetType().FullName, parameter as String));
         }
