@@ -121,9 +121,8 @@ public partial class AutoCompleteTextBox : UserControl
 
     private void autoTextControl_PreviewKeyDown(object sender, KeyEventArgs e)
     {
-        // IsDown is true for any key being pressed, not just the Down arrow, so every key moves
-        // the highlight.
-        if (e.IsDown)
+        // Only the Down arrow moves the highlight.
+        if (e.Key == Key.Down)
         {
             this.MoveHighlightDown();
         }

@@ -13,6 +13,8 @@ public partial class AutoFilteringListBox : UserControl
     public AutoFilteringListBox()
     {
         InitializeComponent();
+        // Each control gets its own list, so items added to one never show in another.
+        SetCurrentValue(UnfilteredItemsProperty, new List<AutoFilteringListBoxItem>());
     }
 
     public static DependencyProperty InputTextBoxStyleProperty     = DependencyProperty.Register("InputTextBoxStyle", typeof(Style), typeof(AutoFilteringListBox));
@@ -44,7 +46,7 @@ public partial class AutoFilteringListBox : UserControl
     }
 
     /// <summary>
-    /// The default list instance is shared by every control that never sets UnfilteredItems.
+    /// The default list instance is replaced by a list of the control's own in the constructor.
     /// </summary>
     public static DependencyProperty UnfilteredItemsProperty       = DependencyProperty.Register("UnfilteredItems", typeof(List<AutoFilteringListBoxItem>), typeof(AutoFilteringListBox), new PropertyMetadata(new List<AutoFilteringListBoxItem>(), ItemsChanged));
     private static void ItemsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -127,9 +129,9 @@ public partial class AutoFilteringListBox : UserControl
 
             int shownItemsCount = shownItems.Count();
             // ItemsCountText is a format string taking {0} as the count and {1} as a plural
-            // suffix, e.g. 3 items gives "s", 1 or 0 gives "". A null ItemsCountText makes
-            // string.Format throw.
-            lblItemsCount.Content = string.Format(ItemsCountText, shownItemsCount, shownItemsCount > 1 ? "s" : "");
+            // suffix, e.g. 3 items gives "s", 1 or 0 gives "". A null ItemsCountText gives an
+            // empty label.
+            lblItemsCount.Content = string.Format(ItemsCountText ?? string.Empty, shownItemsCount, shownItemsCount > 1 ? "s" : "");
 
             // When the matches exceed the maximum, the list is hidden and TooManyItemsMessage is
             // shown with {0} as the match count; a count equal to the maximum is still listed.
@@ -141,7 +143,7 @@ public partial class AutoFilteringListBox : UserControl
                 itemCtrlSuggestions.ItemsSource = new List<AutoFilteringListBoxItem>();
 
                 lblMessage.Visibility = Visibility.Visible;
-                lblMessage.Content = string.Format(TooManyItemsMessage, shownItems.Count());
+                lblMessage.Content = string.Format(TooManyItemsMessage ?? string.Empty, shownItems.Count());
             }
             else
             {
@@ -167,7 +169,7 @@ public partial class AutoFilteringListBox : UserControl
             // No filter text: the full list is counted and shown under the same maximum and empty
             // rules as a filtered result.
             int allItemsCount = UnfilteredItems.Count();
-            lblItemsCount.Content = string.Format(ItemsCountText, allItemsCount, allItemsCount > 1 ? "s" : "");
+            lblItemsCount.Content = string.Format(ItemsCountText ?? string.Empty, allItemsCount, allItemsCount > 1 ? "s" : "");
 
             if (MaximumShownItemCount != null && UnfilteredItems.Count() > MaximumShownItemCount)
             {
@@ -175,7 +177,7 @@ public partial class AutoFilteringListBox : UserControl
                 itemCtrlSuggestions.ItemsSource = new List<AutoFilteringListBoxItem>();
 
                 lblMessage.Visibility = Visibility.Visible;
-                lblMessage.Content = string.Format(TooManyItemsMessage, UnfilteredItems.Count());
+                lblMessage.Content = string.Format(TooManyItemsMessage ?? string.Empty, UnfilteredItems.Count());
             }
             else
             {

@@ -138,14 +138,14 @@ namespace io.veltania.wpf.Controls {
                     SystemSounds.Beep.Play();
                 }
                 val = thisCtrl.Maximum;
-                thisCtrl.Value = thisCtrl.Maximum;
+                thisCtrl.SetCurrentValue(ValueProperty, thisCtrl.Maximum);
             }
             else if (val < thisCtrl.Minimum) {
                 if (thisCtrl.BeepOnValueCoerced && thisCtrl.isFromUserAction && !DesignerProperties.GetIsInDesignMode(thisCtrl)) {
                     SystemSounds.Beep.Play();
                 }
                 val = thisCtrl.Minimum;
-                thisCtrl.Value = thisCtrl.Minimum;
+                thisCtrl.SetCurrentValue(ValueProperty, thisCtrl.Minimum);
             }
             return val;
         }
@@ -245,16 +245,16 @@ namespace io.veltania.wpf.Controls {
 
         #region UI Events
         /// <summary>
-        /// Text that does not match is dropped. The box is rewritten with the current Value, which
-        /// also shows any clamp applied.
+        /// Text that does not match, or is beyond the long range, is dropped. The box is rewritten
+        /// with the current Value, which also shows any clamp applied.
         /// </summary>
         private void TextBoxValue_LostFocus(object sender, RoutedEventArgs e)
         {
             isFromUserAction = true;
             TextBox textBox = (TextBox)sender;
             string text = textBox.Text;
-            if (valueRegEx.IsMatch(text)) {
-                Value = Convert.ToInt64(textBox.Text);
+            if (valueRegEx.IsMatch(text) && long.TryParse(text, out long typedValue)) {
+                Value = typedValue;
             }
             textBox.Text = Value.ToString();
             isFromUserAction = false;
@@ -315,11 +315,11 @@ namespace io.veltania.wpf.Controls {
         private void IncreaseAction()
         {
             if (JumpType == UpDownJumpType.Addition) {
-                if (Value + Step <= Maximum) {
+                if ((decimal)Value + Step <= Maximum) {
                     Value += Step;
                 }
             }
-            else if (JumpType == UpDownJumpType.Multiplication && Value * Step <= Maximum) {
+            else if (JumpType == UpDownJumpType.Multiplication && (decimal)Value * Step <= Maximum) {
                 Value *= Step;
             }
 

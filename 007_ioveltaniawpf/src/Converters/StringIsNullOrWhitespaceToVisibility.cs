@@ -21,10 +21,11 @@ public class StringIsNullOrWhitespaceToVisibility : IValueConverter, IMultiValue
             throw new Exception($"Converter {GetType().FullName} supports only target type {typeof(System.Windows.Visibility).FullName}");
         }
 
-        // A null or non-string value falls through to the final throw, so a binding that yields
-        // null fails instead of choosing a visibility.
-        if (value is string stringValue)
+        // Null counts as blank text; any other non-string value falls through to the final throw.
+        if (value == null || value is string)
         {
+            string stringValue = value as string;
+
             if ((string)parameter == "Visible:Collapsed")
             {
                 return string.IsNullOrWhiteSpace(stringValue)

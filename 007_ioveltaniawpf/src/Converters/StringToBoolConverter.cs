@@ -14,10 +14,10 @@ public class StringToBoolConverter : IValueConverter
 
     public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
     {
-        // Non-string values, including null, return UnsetValue, so a null source never reports
-        // "null or empty".
-        if (value is string stringValue)
+        // Null is tested as a null string; other non-string values return UnsetValue.
+        if (value == null || value is string)
         {
+            string stringValue = value as string;
             // Operator.Value throws InvalidOperationException when Operator was never set.
             if (Operator.Value == StringOperator.IS_NULL_OR_EMPTY)
             {
