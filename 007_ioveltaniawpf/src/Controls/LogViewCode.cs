@@ -74,7 +74,8 @@ namespace io.veltania.wpf.Controls {
 
         /// <summary>
         /// Moves the CollectionChanged handler from the old collection to the new one, so a
-        /// replaced collection no longer updates Count or scrolls this viewer.
+        /// replaced collection no longer updates Count or scrolls this viewer. Count takes the new
+        /// collection's count at once.
         /// </summary>
         private static void OnLogEntriesChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
@@ -87,6 +88,7 @@ namespace io.veltania.wpf.Controls {
             if (args.NewValue != null) {
                 ((ObservableCollection<LogEntry>)args.NewValue).CollectionChanged
                     += owner!.LogViewer_CollectionChanged;
+                owner.Count = ((ObservableCollection<LogEntry>)args.NewValue).Count;
             }
         } 
 
@@ -97,8 +99,7 @@ namespace io.veltania.wpf.Controls {
 
         private void LogViewer_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
         {
-            // Count is refreshed only on collection changes, and on every kind of change,
-            // including Remove and Reset.
+            // Count is refreshed on every kind of change, including Remove and Reset.
             Count = LogEntries.Count;
             // Null until the template's ScrollViewer has loaded, so entries added earlier do not
             // scroll.
