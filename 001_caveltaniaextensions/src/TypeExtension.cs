@@ -41,7 +41,7 @@ namespace ca.veltania.extensions
 		{
 			// The cast to int[] only works for enums whose underlying type is int.
 			return Array.ConvertAll((int[])enumType.GetEnumValues(),
-			   value => Tuple.Create(Enum.GetName(enumType, value) , (int) value));
+			   value => Tuple.Create(Enum.GetName(enumType, value), value));
 		}
 
 		public static IEnumerable<T>? GetEnumValues<T>(this Type enumType)
