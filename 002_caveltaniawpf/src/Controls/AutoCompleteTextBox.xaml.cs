@@ -133,7 +133,7 @@ namespace ca.veltania.wpf.Controls
         {
             // Only the Down arrow moves the selection.
             if (e.Key == Key.Down)
-                HandleUpArrowDownArrowKeyPressed();
+                HandleDownArrowKeyPressed();
 
         }
 
@@ -141,7 +141,7 @@ namespace ca.veltania.wpf.Controls
         /// The index only moves forward. It starts at 0 and stops at the last item, with no
         /// wrapping and no way to move up.
         /// </summary>
-        private void HandleUpArrowDownArrowKeyPressed()
+        private void HandleDownArrowKeyPressed()
         {
             int totalItems = this.suggestionList.Items.Count;
             if (totalItems > 0)

@@ -31,7 +31,7 @@ public partial class NumericUpDown : UserControl
     /// Set true only while a user action (text commit, button click) runs, so the coerce callback
     /// beeps for user input and never for values set from code or bindings.
     /// </summary>
-    private bool _firstTimeLoading;
+    private bool _userActionInProgress;
     /// <summary>
     /// Optional leading minus then digits only; anything else is rejected and the text is reset to
     /// the current Value.
@@ -111,7 +111,7 @@ public partial class NumericUpDown : UserControl
         "Value",
         typeof(long),
         typeof(NumericUpDown),
-        new UIPropertyMetadata((long)0L, UpdateValueOnPropertyChanged, HandleValueCoerced));
+        new UIPropertyMetadata(0L, UpdateValueOnPropertyChanged, HandleValueCoerced));
 
     public long Value
     {
@@ -127,7 +127,7 @@ public partial class NumericUpDown : UserControl
         "Minimum",
         typeof(long),
         typeof(NumericUpDown),
-        new UIPropertyMetadata((long)0L, HandleMinimumChanged));
+        new UIPropertyMetadata(0L, HandleMinimumChanged));
 
     public long Minimum
     {
@@ -139,7 +139,7 @@ public partial class NumericUpDown : UserControl
         "Maximum",
         typeof(long),
         typeof(NumericUpDown),
-        new UIPropertyMetadata((long)long.MaxValue, HandleMaximumChanged));
+        new UIPropertyMetadata(long.MaxValue, HandleMaximumChanged));
 
     public long Maximum
     {
@@ -155,7 +155,7 @@ public partial class NumericUpDown : UserControl
         typeof(long),
         typeof(NumericUpDown),
         new UIPropertyMetadata(
-            (long)1L));
+            1L));
 
     public long Step
     {
@@ -234,8 +234,7 @@ public partial class NumericUpDown : UserControl
     {
         var nud = sender as NumericUpDown;
         nud.ValueTextBox.Text = nud.Value.ToString();
-        var newargs = new RoutedEventArgs(ValueChangedEvent);
-        nud.RaiseEvent(newargs);
+        nud.RaiseEvent(new RoutedEventArgs(ValueChangedEvent));
     }
 
     /// <summary>
@@ -250,7 +249,7 @@ public partial class NumericUpDown : UserControl
 
         if (value > nud.Maximum)
         {
-            if (nud.BeepOnValueCoerced && nud._firstTimeLoading && !DesignerProperties.GetIsInDesignMode(nud))
+            if (nud.BeepOnValueCoerced && nud._userActionInProgress && !DesignerProperties.GetIsInDesignMode(nud))
             {
                 SystemSounds.Beep.Play();
             }
@@ -259,7 +258,7 @@ public partial class NumericUpDown : UserControl
         }
         else if (value < nud.Minimum)
         {
-            if (nud.BeepOnValueCoerced && nud._firstTimeLoading && !DesignerProperties.GetIsInDesignMode(nud))
+            if (nud.BeepOnValueCoerced && nud._userActionInProgress && !DesignerProperties.GetIsInDesignMode(nud))
             {
                 SystemSounds.Beep.Play();
             }
@@ -286,7 +285,7 @@ public partial class NumericUpDown : UserControl
     /// </summary>
     private void HandleTextChanged(object sender, RoutedEventArgs e)
     {
-        this._firstTimeLoading = true;
+        this._userActionInProgress = true;
         var view = (TextBox)sender;
 
         if (this._integerRegex.IsMatch(view.Text) && long.TryParse(view.Text, out long typedValue))
@@ -295,21 +294,21 @@ public partial class NumericUpDown : UserControl
         }
         view.Text = this.Value.ToString();
 
-        this._firstTimeLoading = false;
+        this._userActionInProgress = false;
     }
 
     private void HandleIncreaseAction(object sender, RoutedEventArgs e)
     {
-        this._firstTimeLoading = true;
+        this._userActionInProgress = true;
         this.CalculateValue_Positive();
-        this._firstTimeLoading = false;
+        this._userActionInProgress = false;
     }
 
     private void HandleDecreaseAction(object sender, RoutedEventArgs e)
     {
-        this._firstTimeLoading = true;
+        this._userActionInProgress = true;
         this.CalculateValue_Negative();
-        this._firstTimeLoading = false;
+        this._userActionInProgress = false;
     }
 
     /// <summary>
@@ -327,7 +326,7 @@ public partial class NumericUpDown : UserControl
     }
 
     /// <summary>
-    /// Arrow keys step the value but do not set _firstTimeLoading, so a clamp here never beeps.
+    /// Arrow keys step the value but do not set _userActionInProgress, so a clamp here never beeps.
     /// </summary>
     private void HandleTextboxKeyUp(object sender, KeyEventArgs e)
     {

@@ -86,10 +86,10 @@ namespace ca.veltania.wpf.Converters
             bool[] bools = values.Select(v => (bool)v).ToArray();
 
             if (OperatorMulti == MultiBoolOperator.AND)
-                return bools.All(v => (bool)v);
+                return bools.All(v => v);
 
             // With no values, Any gives false, while All at the AND branch gives true.
-            return bools.Any(v => (bool)v);
+            return bools.Any(v => v);
         }
 
         public Object[] ConvertBack(Object value, Type[] targetTypes, Object parameter, System.Globalization.CultureInfo culture)

@@ -25,11 +25,8 @@ namespace ca.veltania.wpf.Converters
             // parameter. For example, 3 matches "3".
             if (value is int && parameter is string)
             {
-                int intValue = (int)value;
-                int tmpInt;
-
-                if (int.TryParse(parameter as string, out tmpInt))
-                    return intValue == tmpInt;
+                if (int.TryParse(parameter as string, out int parameterValue))
+                    return (int)value == parameterValue;
 
                 // An unparsable string never equals a boxed int, so this returns false.
                 return value.Equals(parameter);
