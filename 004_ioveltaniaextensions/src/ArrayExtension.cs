@@ -171,22 +171,22 @@ namespace io.veltania.extensions
 			}
 		}
 
-		public static void MultiplyArrayBy(this ulong[] array, ulong divider)
+		public static void MultiplyArrayBy(this ulong[] array, ulong multiplier)
 		{
 			for (int i = 0; i < array.Length; i++)
 			{
 				// Unchecked ulong multiplication wraps silently on overflow.
-				array[i] = array[i] * divider;
+				array[i] = array[i] * multiplier;
 			}
 		}
 
-		public static void MultiplyBy(this ulong[] array, double divider)
+		public static void MultiplyBy(this ulong[] array, double multiplier)
 		{
 			for (int i = 0; i < array.Length; i++)
 			{
 				// Rounds like the double divide; a negative factor gives a negative result, which
 				// throws OverflowException.
-				array[i] = Convert.ToUInt64(Convert.ToDouble(array[i]) * divider);
+				array[i] = Convert.ToUInt64(Convert.ToDouble(array[i]) * multiplier);
 			}
 		}
 

@@ -11,7 +11,7 @@ namespace io.veltania.extensions
 		///		Converts an IDictionary<> object to the ReadOnlyDictionary equivalent
 		/// </summary>
 		/// <typeparam name="T">Key parameter type of the dictionary</typeparam>
-		/// <typeparam name="V">Match parameter type of the dictionary</typeparam>
+		/// <typeparam name="V">Value parameter type of the dictionary</typeparam>
 		/// <param name="dict">IDictionary<>Read/Write instance to be converted!</param>
 		/// <returns>
 		///		A ReadOnlyDictionary<> which is essentially a 'copy-restricted' view of the original
@@ -25,13 +25,13 @@ namespace io.veltania.extensions
 
 		/// <summary>
 		///		Converts an IDictionary object to an enumerable collection of tuple objects
-		///		representing each key-match pair as a Tuple
+		///		representing each key-value pair as a Tuple
 		/// </summary>
 		/// <typeparam name="T">Dictionary's key type</typeparam>
-		/// <typeparam name="V">Dictionary's match type</typeparam>
+		/// <typeparam name="V">Dictionary's value type</typeparam>
 		/// <param name="dict">IDictionary instance</param>
 		/// <returns>
-		///		A enumerable collection representing each key-match pair in the original IDictionary as a tuple
+		///		A enumerable collection representing each key-value pair in the original IDictionary as a tuple
 		/// </returns>
 		public static IEnumerable<Tuple<T, V>> ToTupleEnumerable<T, V>(this IDictionary<T, V> dict)
 		{

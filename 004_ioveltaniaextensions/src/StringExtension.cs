@@ -27,11 +27,11 @@ namespace io.veltania.extensions
 		{
 			// return filename removed of invalid chars
 			var invalidChars = Path.GetInvalidFileNameChars();
-			string invalidCharsRemoved = Regex.Escape(new string(invalidChars));
+			string escapedInvalidChars = Regex.Escape(new string(invalidChars));
 			// First branch replaces trailing dots, with any invalid characters before them, by one
 			// underscore; second replaces each run of invalid characters with one, e.g. "a<>b."
 			// gives "a_b_".
-			string invalidCharsPattern = string.Format(@"([{0}]*\.+$)|([{0}]+)", invalidCharsRemoved);
+			string invalidCharsPattern = string.Format(@"([{0}]*\.+$)|([{0}]+)", escapedInvalidChars);
 
 			return Regex.Replace(name, invalidCharsPattern, "_");
 		}

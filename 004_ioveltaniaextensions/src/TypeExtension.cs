@@ -36,7 +36,7 @@ namespace io.veltania.extensions
 		{
 			// The cast to int[] only works for enums whose underlying type is int; others throw
 			// InvalidCastException.
-			return Array.ConvertAll((int[])enumType.GetEnumValues(), obj => new Tuple<string, int>(Enum.GetName(enumType, obj), obj));
+			return Array.ConvertAll((int[])enumType.GetEnumValues(), value => new Tuple<string, int>(Enum.GetName(enumType, value), value));
 		}
 
 		/// <summary>
