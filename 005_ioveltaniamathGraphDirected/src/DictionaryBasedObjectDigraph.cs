@@ -64,7 +64,7 @@ namespace io.veltania.math.Graph.Directed
         /// <summary>
         /// Gets all the vertices in the graph.
         /// </summary>
-        public override IEnumerable<T> Vertices => edgeDict.Keys.AsEnumerable<T>();
+        public override IEnumerable<T> Vertices => edgeDict.Keys;
 
         /// <summary>
         /// Gets all the edges of this graph.
@@ -245,7 +245,7 @@ namespace io.veltania.math.Graph.Directed
         {
             // This is a linear scan over all edges. It is false for a vertex that is not in the
             // graph.
-            return edgeDict.Keys.SelectMany(v1 => edgeDict[v1].AsEnumerable<T>()).Contains(v);
+            return edgeDict.Keys.SelectMany(v1 => edgeDict[v1]).Contains(v);
         }
 
         /// <summary>

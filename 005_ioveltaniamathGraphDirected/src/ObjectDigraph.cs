@@ -151,7 +151,7 @@ namespace io.veltania.math.Graph.Directed
 			{
 				// The order in which a HashSet is enumerated is unspecified, so which of several
 				// ready vertices comes first is not defined.
-				T v = vertexSet.Take(1).First();
+				T v = vertexSet.First();
 				vertexSet.Remove(v);
 
 				topoSorted.Add(v);
