@@ -15,10 +15,10 @@ namespace io.veltania.system
 			get { return ticks; }
 		}
 
-		public TickCountTriggeredAction(Action a, UInt32 t)
+		public TickCountTriggeredAction(Action action, UInt32 ticks)
 		{
-			this.ticks = t;
-			this.action = a;
+			this.ticks = ticks;
+			this.action = action;
 		}
 	
 		/// <summary>

@@ -16,11 +16,11 @@ namespace io.veltania.system
 			get { return ticks; }
 		}
 
-		public TickCountTriggeredDelegate (Delegate d, uint t, params object[] delParams)
+		public TickCountTriggeredDelegate (Delegate delegateToCall, uint ticks, params object[] delegateToCallParameters)
 		{
-			this.ticks = t;
-			this.delegateToCall = d;
-			this.delegateToCallParameters = delParams;
+			this.ticks = ticks;
+			this.delegateToCall = delegateToCall;
+			this.delegateToCallParameters = delegateToCallParameters;
 		}
 
 		public event EventHandler<object> TargetDelegateCalled;
@@ -43,10 +43,10 @@ namespace io.veltania.system
 				// The stored arguments must match the delegate's parameters; exceptions the
 				// delegate throws come back wrapped in TargetInvocationException, and then no
 				// event is raised.
-				object o = delegateToCall.DynamicInvoke (delegateToCallParameters);
+				object result = delegateToCall.DynamicInvoke (delegateToCallParameters);
 				// Listeners receive the delegate's return value, which is null for void delegates.
 				if (TargetDelegateCalled != null)
-					TargetDelegateCalled (this, o);
+					TargetDelegateCalled (this, result);
 			}
 		}
 	}
