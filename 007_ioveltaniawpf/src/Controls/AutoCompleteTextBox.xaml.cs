@@ -76,7 +76,7 @@ public partial class AutoCompleteTextBox : UserControl
         if (textBox.Text != null && textBox.Text.Length > 2 && words != null && words.Length > 0 && SuggestionItems != null)
         {
             var suggestions = SuggestionItems.FindAll(
-                gameName => words.All(w => gameName.ToLower().Contains(w.ToLower()))
+                item => words.All(w => item.ToLower().Contains(w.ToLower()))
             ).Take(MaxSuggestionsCount);
 
             // Take is lazy, so Count and the ItemsSource both re-run the filter over

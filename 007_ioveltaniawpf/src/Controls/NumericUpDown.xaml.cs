@@ -114,9 +114,7 @@ namespace io.veltania.wpf.Controls {
             NumericUpDown thisCtrl = target as NumericUpDown;
             thisCtrl.TextBoxValue.Text = thisCtrl.Value.ToString();
 
-            RoutedEventArgs args = new RoutedEventArgs(ValueChangedEvent);
-
-            thisCtrl.RaiseEvent(args);
+            thisCtrl.RaiseEvent(new RoutedEventArgs(ValueChangedEvent));
         }
 
         /// <summary>

@@ -98,9 +98,9 @@ namespace io.veltania.wpf.Converters
                 if (DataType.Value == ArithmeticDataType.INTEGER)
                 {
                     int start = System.Convert.ToInt32(values[0]);
-                    int toSubstract = System.Convert.ToInt32(values[1]);
+                    int toSubtract = System.Convert.ToInt32(values[1]);
                     // Unchecked int arithmetic wraps on overflow here rather than throwing.
-                    int r = start - toSubstract;
+                    int r = start - toSubtract;
                     if (ConvertToString)
                     {
                         if (Format != null)
@@ -114,8 +114,8 @@ namespace io.veltania.wpf.Converters
                 else if (DataType.Value == ArithmeticDataType.LONG)
                 {
                     long start = System.Convert.ToInt64(values[0]);
-                    long toSubstract = System.Convert.ToInt64(values[1]);
-                    long r = start - toSubstract;
+                    long toSubtract = System.Convert.ToInt64(values[1]);
+                    long r = start - toSubtract;
                     if (ConvertToString)
                     {
                         if (Format != null)
@@ -129,8 +129,8 @@ namespace io.veltania.wpf.Converters
                 else if (DataType.Value == ArithmeticDataType.FLOAT)
                 {
                     double start = System.Convert.ToDouble(values[0]);
-                    double end = System.Convert.ToDouble(values[1]);
-                    double r = start - end;
+                    double toSubtract = System.Convert.ToDouble(values[1]);
+                    double r = start - toSubtract;
                     if (ConvertToString)
                     {
                         if (Format != null)
@@ -146,11 +146,11 @@ namespace io.veltania.wpf.Converters
             {
                 if (DataType.Value == ArithmeticDataType.INTEGER)
                 {
-                    int start = System.Convert.ToInt32(values[0]);
-                    int end = System.Convert.ToInt32(values[1]);
+                    int multiplicand = System.Convert.ToInt32(values[0]);
+                    int multiplier = System.Convert.ToInt32(values[1]);
                     // Also unchecked: 50000 * 50000 as int wraps to a negative number instead of
                     // throwing.
-                    int r = start * end;
+                    int r = multiplicand * multiplier;
                     if (ConvertToString)
                     {
                         if (Format != null)
@@ -163,9 +163,9 @@ namespace io.veltania.wpf.Converters
                 }
                 else if (DataType.Value == ArithmeticDataType.LONG)
                 {
-                    long start = System.Convert.ToInt64(values[0]);
-                    long end = System.Convert.ToInt64(values[1]);
-                    long r = start * end;
+                    long multiplicand = System.Convert.ToInt64(values[0]);
+                    long multiplier = System.Convert.ToInt64(values[1]);
+                    long r = multiplicand * multiplier;
                     if (ConvertToString)
                     {
                         if (Format != null)
@@ -178,9 +178,9 @@ namespace io.veltania.wpf.Converters
                 }
                 else if (DataType.Value == ArithmeticDataType.FLOAT)
                 {
-                    double start = System.Convert.ToDouble(values[0]);
-                    double end = System.Convert.ToDouble(values[1]);
-                    double r = start * end;
+                    double multiplicand = System.Convert.ToDouble(values[0]);
+                    double multiplier = System.Convert.ToDouble(values[1]);
+                    double r = multiplicand * multiplier;
                     if (ConvertToString)
                     {
                         if (Format != null)
@@ -257,42 +257,42 @@ namespace io.veltania.wpf.Converters
                     if (DataType.Value == ArithmeticDataType.INTEGER)
                     {
                         // Negating int.MinValue wraps back to int.MinValue.
-                        int start = -System.Convert.ToInt32(values[0]);
+                        int r = -System.Convert.ToInt32(values[0]);
                         if (ConvertToString)
                         {
                             if (Format != null)
-                                return start.ToString(Format);
+                                return r.ToString(Format);
 
-                            return start.ToString();
+                            return r.ToString();
                         }
                         else
-                            return start;
+                            return r;
                     }
                     else if (DataType.Value == ArithmeticDataType.LONG)
                     {
-                        long start = -System.Convert.ToInt64(values[0]);
+                        long r = -System.Convert.ToInt64(values[0]);
                         if (ConvertToString)
                         {
                             if (Format != null)
-                                return start.ToString(Format);
+                                return r.ToString(Format);
 
-                            return start.ToString();
+                            return r.ToString();
                         }
                         else
-                            return start;
+                            return r;
                     }
                     else if (DataType.Value == ArithmeticDataType.FLOAT)
                     {
-                        double start = -System.Convert.ToDouble(values[0]);
+                        double r = -System.Convert.ToDouble(values[0]);
                         if (ConvertToString)
                         {
                             if (Format != null)
-                                return start.ToString(Format);
+                                return r.ToString(Format);
 
-                            return start.ToString();
+                            return r.ToString();
                         }
                         else
-                            return start;
+                            return r;
                     }
                 }
             }
