@@ -515,7 +515,7 @@ namespace FourteenOneEngine
             // The first IPv4 address of this host, as LocalAreaNetworkMessaging finds it.
             LanIpAddress = System.Net.Dns.GetHostEntry(System.Net.Dns.GetHostName()).AddressList
                 .FirstOrDefault(ip => ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)?.ToString();
-            AddLocalAreNetworkLoggingLine($"Local network IP address: {LanIpAddress}.");
+            AddLocalAreaNetworkLoggingLine($"Local network IP address: {LanIpAddress}.");
         }
 
         #endregion
@@ -912,7 +912,7 @@ namespace FourteenOneEngine
 
             if (DoBroadcastMatchState)
             {
-                AddLocalAreNetworkLoggingLine($"Player data changed. Sending update to {_localNetworkMessaging.InterestsCount} interested peers.");
+                AddLocalAreaNetworkLoggingLine($"Player data changed. Sending update to {_localNetworkMessaging.InterestsCount} interested peers.");
                 SendMatchState();
             }
         }
@@ -930,7 +930,7 @@ namespace FourteenOneEngine
 
             if (DoBroadcastMatchState)
             {
-                AddLocalAreNetworkLoggingLine($"The value of 'Going to' changed for player {player.PlayerPositionLabel} to {goingTo}. Sending update match state to {_localNetworkMessaging.InterestsCount} interested peers.");
+                AddLocalAreaNetworkLoggingLine($"The value of 'Going to' changed for player {player.PlayerPositionLabel} to {goingTo}. Sending update match state to {_localNetworkMessaging.InterestsCount} interested peers.");
                 SendMatchState();
             }
         }

@@ -36,7 +36,7 @@ namespace FourteenOneEngine
            // That branch marks the entry as observed and loads its last received state into this
            // board.
            ObservedMatch = SelectedRemoteMatch;
-           AddLocalAreNetworkLoggingLine("Started observing match id '" + SelectedRemoteMatch.ShortMatchUniqueId + "'. " +
+           AddLocalAreaNetworkLoggingLine("Started observing match id '" + SelectedRemoteMatch.ShortMatchUniqueId + "'. " +
               SelectedRemoteMatch.P1_Name + " - " + SelectedRemoteMatch.P2_Name + ".");
         }
      }
@@ -51,7 +51,7 @@ namespace FourteenOneEngine
 
      private void StopObservingRemoteMatchCmdExecute()
      {
-        AddLocalAreNetworkLoggingLine("Stopped observing match id '" + ObservedMatch.ShortMatchUniqueId + "'. " +  
+        AddLocalAreaNetworkLoggingLine("Stopped observing match id '" + ObservedMatch.ShortMatchUniqueId + "'. " +  
            ObservedMatch.P1_Name + " - " + ObservedMatch.P2_Name);
 
         ObservedMatch = null;   
@@ -71,42 +71,42 @@ namespace FourteenOneEngine
 
       private void _localNetworkMessaging_DiscoveryUdpServiceCreating()
       {
-         AddLocalAreNetworkLoggingLine("Discovery UDP service created.");
+         AddLocalAreaNetworkLoggingLine("Discovery UDP service created.");
       }
 
       private void _localNetworkMessaging_DiscoveryTurnedOn()
       {
-         AddLocalAreNetworkLoggingLine("Discovery turned on.");
+         AddLocalAreaNetworkLoggingLine("Discovery turned on.");
       }
 
       private void _localNetworkMessaging_DiscoveryTurnedOff()
       {
-         AddLocalAreNetworkLoggingLine("Discovery turned off.");
+         AddLocalAreaNetworkLoggingLine("Discovery turned off.");
       }
 
       private void _localNetworkMessaging_MatchStateListenerTcpListenerCreating()
       {
-         AddLocalAreNetworkLoggingLine("Match state network listener created.");
+         AddLocalAreaNetworkLoggingLine("Match state network listener created.");
       }
 
       private void _localNetworkMessaging_InterestAdvertisingTurnedOn()
       {
-         AddLocalAreNetworkLoggingLine("Interest advertising turned on.");
+         AddLocalAreaNetworkLoggingLine("Interest advertising turned on.");
       }
 
       private void _localNetworkMessaging_InterestAdvertisingTurnedOff()
       {
-         AddLocalAreNetworkLoggingLine("Interest advertising turned off.");
+         AddLocalAreaNetworkLoggingLine("Interest advertising turned off.");
       }
 
       private void _localNetworkMessaging_EndOfInterestAdvertised()
       {
-         AddLocalAreNetworkLoggingLine("End of interest advertised.");
+         AddLocalAreaNetworkLoggingLine("End of interest advertised.");
       }
 
       private void _localNetworkMessaging_NewRemoteInterestDiscovered(InterestInfo newInterest)
       {
-         AddLocalAreNetworkLoggingLine(string.Format("Discovered interested peer at {0}. Sending current match state to it.", newInterest.IpAddfressFrom));
+         AddLocalAreaNetworkLoggingLine(string.Format("Discovered interested peer at {0}. Sending current match state to it.", newInterest.IpAddfressFrom));
          // A newly discovered peer gets the full current state at once, so it does not have to
          // wait for the next change in this match before it can show anything.
          _localNetworkMessaging.SendMatchState(CreateMatchStateObject(), newInterest);
@@ -114,17 +114,17 @@ namespace FourteenOneEngine
 
       private void _localNetworkMessaging_RemoteInterestHasEnded(InterestInfo endedInterest)
       {
-         AddLocalAreNetworkLoggingLine(string.Format("Interest for a peer has ended: {0}. Will no longer send match state to it.", endedInterest.IpAddfressFrom));
+         AddLocalAreaNetworkLoggingLine(string.Format("Interest for a peer has ended: {0}. Will no longer send match state to it.", endedInterest.IpAddfressFrom));
       }
 
       private void _localNetworkMessaging_InterestBroadcasted(InterestInfo broadcastedInterest)
       {
-         AddLocalAreNetworkLoggingLine("Interest broadcasted.");
+         AddLocalAreaNetworkLoggingLine("Interest broadcasted.");
       }
 
       private void _localNetworkMessaging_MatchStateSent(MatchState state, InterestInfo interest)
       {
-         AddLocalAreNetworkLoggingLine(string.Format("Match state sent to interested peer at {0}", interest.IpAddfressFrom));
+         AddLocalAreaNetworkLoggingLine(string.Format("Match state sent to interested peer at {0}", interest.IpAddfressFrom));
       }
 
       /// <summary>
@@ -141,7 +141,7 @@ namespace FourteenOneEngine
            RemoteMatchStateViewModel matchVm = _lanRemoteMatches.FirstOrDefault(m => m.MatchUniqueId == transmittedMatchState.Match_Unique_Id);
            if (matchVm == null)
            {
-              AddLocalAreNetworkLoggingLine("Received FIRST match state for match id '" + ShortenMatchId(transmittedMatchState.Match_Unique_Id)
+              AddLocalAreaNetworkLoggingLine("Received FIRST match state for match id '" + ShortenMatchId(transmittedMatchState.Match_Unique_Id)
                  + "', " + transmittedMatchState.P1_Name + " - " + transmittedMatchState.P2_Name + ".");
 
               matchVm = new RemoteMatchStateViewModel();
@@ -152,7 +152,7 @@ namespace FourteenOneEngine
            }
            else
            {
-              AddLocalAreNetworkLoggingLine("Received match state for match id '" + ShortenMatchId(transmittedMatchState.Match_Unique_Id)
+              AddLocalAreaNetworkLoggingLine("Received match state for match id '" + ShortenMatchId(transmittedMatchState.Match_Unique_Id)
                  + "', " + transmittedMatchState.P1_Name + " - " + transmittedMatchState.P2_Name + ".");
 
            }
@@ -215,26 +215,26 @@ namespace FourteenOneEngine
         }
         else
         {
-           AddLocalAreNetworkLoggingLine("Received match state for match id '" + ShortenMatchId(transmittedMatchState.Match_Unique_Id)
+           AddLocalAreaNetworkLoggingLine("Received match state for match id '" + ShortenMatchId(transmittedMatchState.Match_Unique_Id)
                  + "'. " + transmittedMatchState.P1_Name + " - " + transmittedMatchState.P2_Name + ". Ignored because this instance is currently broadcasting.");
         }
       }
 
       private void _localNetworkMessaging_DiscoveryError()
       {
-         AddLocalAreNetworkLoggingLine("WARNING: Discovery service has unexpectedly ended.");
+         AddLocalAreaNetworkLoggingLine("WARNING: Discovery service has unexpectedly ended.");
          MessageBox.Show("Discovery process has unexpectedly ended.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
       }
 
       private void _localNetworkMessaging_InterestAdvertisingError()
       {
-         AddLocalAreNetworkLoggingLine("WARNING: Interest advertising service has unexpectedly ended.");
+         AddLocalAreaNetworkLoggingLine("WARNING: Interest advertising service has unexpectedly ended.");
          MessageBox.Show("Interest advertising process has unexpectedly ended.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
       }
 
       private void _localNetworkMessaging_EndOfInterestAdvertisingError()
       {
-         AddLocalAreNetworkLoggingLine("WARNING: End of interest advertising messafe has caused an error.");
+         AddLocalAreaNetworkLoggingLine("WARNING: End of interest advertising messafe has caused an error.");
          MessageBox.Show("End of interest advertising has caused an error.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
       }
 
@@ -244,17 +244,17 @@ namespace FourteenOneEngine
       /// </summary>
       private void _localNetworkMessaging_MatchStateReceivingError(string addressInfo, string matchId)
       {
-         AddLocalAreNetworkLoggingLine("WARNING: Error receiving match state from '" + addressInfo + "'. Match id: '" + ShortenMatchId(matchId) + "'.");
+         AddLocalAreaNetworkLoggingLine("WARNING: Error receiving match state from '" + addressInfo + "'. Match id: '" + ShortenMatchId(matchId) + "'.");
       }
 
       private void _localNetworkMessaging_MatchStateSendingError(string addressInfo)
       {
-         AddLocalAreNetworkLoggingLine("WARNING: Error sending match state to '" + addressInfo + "'.");
+         AddLocalAreaNetworkLoggingLine("WARNING: Error sending match state to '" + addressInfo + "'.");
       }
 
       private void _localNetworkMessaging_MatchStateListenerError()
       {
-         AddLocalAreNetworkLoggingLine("Match state listener service has unexpectedly ended.");
+         AddLocalAreaNetworkLoggingLine("Match state listener service has unexpectedly ended.");
          MessageBox.Show("Match state listener process has unexpectedly ended.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
       }
 
@@ -292,13 +292,13 @@ namespace FourteenOneEngine
          {
             if (DoBroadcastMatchState == true)
             {
-               AddLocalAreNetworkLoggingLine("Match broadcasting enabled by user.");
+               AddLocalAreaNetworkLoggingLine("Match broadcasting enabled by user.");
 
                _localNetworkMessaging.StartDiscovery();
             }
             else
             {
-               AddLocalAreNetworkLoggingLine("Match broadcasting disabled by user.");
+               AddLocalAreaNetworkLoggingLine("Match broadcasting disabled by user.");
 
                _localNetworkMessaging.EndDiscovery();
             }
@@ -312,7 +312,7 @@ namespace FourteenOneEngine
                // discovery.
                DoBroadcastMatchState = false;
 
-               AddLocalAreNetworkLoggingLine("Remote matches listener enabled by user.");
+               AddLocalAreaNetworkLoggingLine("Remote matches listener enabled by user.");
 
                _localNetworkMessaging.StartAdvertisingInterest();
             }
@@ -323,7 +323,7 @@ namespace FourteenOneEngine
                ObservedMatch = null;
                _lanRemoteMatches.Clear();
 
-               AddLocalAreNetworkLoggingLine("Remote matches listener disabled by user.");
+               AddLocalAreaNetworkLoggingLine("Remote matches listener disabled by user.");
 
                _localNetworkMessaging.StopAdvertisingInterest();
             }

@@ -14,14 +14,14 @@ namespace FourteenOneEngine
         {
             if (DoBroadcastMatchState)
             {
-                AddLocalAreNetworkLoggingLine($"Match state changed. Sending update to {_localNetworkMessaging.InterestsCount} interested peers.");
+                AddLocalAreaNetworkLoggingLine($"Match state changed. Sending update to {_localNetworkMessaging.InterestsCount} interested peers.");
                 var match = CreateMatchStateObject();
                 match.LiveEvtParams = liveEvtParams;
                 _localNetworkMessaging.SendMatchState(match);
             }
         }
 
-        public void AddLocalAreNetworkLoggingLine(string lineText)
+        public void AddLocalAreaNetworkLoggingLine(string lineText)
         {
             Trace.WriteLine(lineText);
             // The index is the count before adding, so entries are numbered 0, 1, 2 and so on. A

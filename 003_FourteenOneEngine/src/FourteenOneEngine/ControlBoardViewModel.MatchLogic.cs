@@ -96,10 +96,6 @@ namespace FourteenOneEngine
                     else
                     {
                         CurrentRack.AddEvent(redoRackEvent);
-                        if (_redoStack.Count > 0 && _redoStack.Peek() is RackEvent)
-                        {
-                            var nextIntent = (_redoStack.Peek() as RackEvent).Intent;
-                        }
                     }
                 }
             }
@@ -159,7 +155,7 @@ namespace FourteenOneEngine
                 }
             }
         }
-        public void TakeScreenshoOfScoreboard(ScoreboardViewModel vm)
+        public void TakeScreenshotOfScoreboard(ScoreboardViewModel vm)
         {
             // This does not check ScoreboardsScreenshotsEnabled. The board's own
             // TakeScreenshotIfEnabled decides.
@@ -324,7 +320,7 @@ namespace FourteenOneEngine
         {
             return AllRackEventsByPlayer(pl).Count(re => re.EventType == PlayEventType.THREE_FOUL_RERACK);
         }
-        private int PlayerBeakingFoulCount(PlayerPositionTag pl)
+        private int PlayerBreakingFoulCount(PlayerPositionTag pl)
         {
             return AllRackEventsByPlayer(pl).Count(re => re.EventType == PlayEventType.BREAK_FOUL);
         }
@@ -417,7 +413,6 @@ namespace FourteenOneEngine
 			var allRackEvents = AllRackEvents;
 
 			var playerRackEvents = AllRackEventsByPlayer(pl);
-			var otherPlayerRackEvents = AllRackEventsByPlayer(pl == PlayerPositionTag.ONE ? PlayerPositionTag.TWO : PlayerPositionTag.ONE);
 
 			List<RackEvent> scoringEvents = playerRackEvents.Where(re => EventTypesData.Instance.BallMakingEventTypes.Contains(re.EventType) || EventTypesData.Instance.RunEndingEventTypes.Contains(re.EventType)).ToList();
 
@@ -480,7 +475,6 @@ namespace FourteenOneEngine
         /// </summary>
         private Tuple<int, int, int> PlayerIntentsCount(PlayerPositionTag pl)
         {
-            var allRackEvents = AllRackEvents;
             var playerRackEvents = AllRackEventsByPlayer(pl);
 
             var makesCount = playerRackEvents.Count(re => re.Intent == ShotIntent.Make);

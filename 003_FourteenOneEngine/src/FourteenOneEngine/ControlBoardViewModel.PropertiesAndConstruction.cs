@@ -825,7 +825,7 @@ namespace FourteenOneEngine
         _localNetworkMessaging.MatchStateListenerError += _localNetworkMessaging_MatchStateListenerError;
         _localNetworkMessaging.InterestAdvertisingError += _localNetworkMessaging_InterestAdvertisingError;
         _localNetworkMessaging.EndOfInterestAdvertisingError += _localNetworkMessaging_EndOfInterestAdvertisingError;
-        AddLocalAreNetworkLoggingLine("Local area network messaging component created.");
+        AddLocalAreaNetworkLoggingLine("Local area network messaging component created.");
         ObtainLocalNetworkIpAddress();
 
         CountryFlagsCollection = new ObservableCollection<CountryInfo>();

@@ -83,8 +83,8 @@ namespace FourteenOneEngine
             PlayerVm_2.TotalThreeFoulsCount = PlayerTotalThreeFoulsPenaltyCount(PlayerPositionTag.TWO);
             #endregion
 
-            PlayerVm_1.BreakingFoulCount = PlayerBeakingFoulCount(PlayerPositionTag.ONE);
-            PlayerVm_2.BreakingFoulCount = PlayerBeakingFoulCount(PlayerPositionTag.TWO);
+            PlayerVm_1.BreakingFoulCount = PlayerBreakingFoulCount(PlayerPositionTag.ONE);
+            PlayerVm_2.BreakingFoulCount = PlayerBreakingFoulCount(PlayerPositionTag.TWO);
 
             #region runs
             PlayerVm_1.CurrentRun = PlayerCurrentRun(PlayerPositionTag.ONE);
@@ -356,12 +356,12 @@ namespace FourteenOneEngine
             #endregion
 
             #region bpi
-            var balsPerInning1T = CalculateBpi(PlayerPositionTag.ONE);
-            var balsPerInning2T = CalculateBpi(PlayerPositionTag.TWO);
-            PlayerVm_1.BallsPerInning = balsPerInning1T.Item1;
-            PlayerVm_2.BallsPerInning = balsPerInning2T.Item1;
-            PlayerVm_1.BpiInnings = balsPerInning1T.Item2;
-            PlayerVm_2.BpiInnings = balsPerInning2T.Item2;
+            var ballsPerInning1T = CalculateBpi(PlayerPositionTag.ONE);
+            var ballsPerInning2T = CalculateBpi(PlayerPositionTag.TWO);
+            PlayerVm_1.BallsPerInning = ballsPerInning1T.Item1;
+            PlayerVm_2.BallsPerInning = ballsPerInning2T.Item1;
+            PlayerVm_1.BpiInnings = ballsPerInning1T.Item2;
+            PlayerVm_2.BpiInnings = ballsPerInning2T.Item2;
             var ppi1T = CalculatePpi(PlayerPositionTag.ONE);
             var ppi2T = CalculatePpi(PlayerPositionTag.TWO);
             PlayerVm_1.PointsPerInning = ppi1T.Item1;
@@ -371,12 +371,12 @@ namespace FourteenOneEngine
             #endregion
 
             #region bpasi
-            var balsPerAttemptedScoringInning1T = CalculateBpasi(PlayerPositionTag.ONE);
-            var balsPerAttemptedScoringInning2T = CalculateBpasi(PlayerPositionTag.TWO);
-            PlayerVm_1.BallsPerAttemptedScoringInning = balsPerAttemptedScoringInning1T.Item1;
-            PlayerVm_2.BallsPerAttemptedScoringInning = balsPerAttemptedScoringInning2T.Item1;
-            PlayerVm_1.BpasiAttemptedScoringInnings = balsPerAttemptedScoringInning1T.Item2;
-            PlayerVm_2.BpasiAttemptedScoringInnings = balsPerAttemptedScoringInning2T.Item2;
+            var ballsPerAttemptedScoringInning1T = CalculateBpasi(PlayerPositionTag.ONE);
+            var ballsPerAttemptedScoringInning2T = CalculateBpasi(PlayerPositionTag.TWO);
+            PlayerVm_1.BallsPerAttemptedScoringInning = ballsPerAttemptedScoringInning1T.Item1;
+            PlayerVm_2.BallsPerAttemptedScoringInning = ballsPerAttemptedScoringInning2T.Item1;
+            PlayerVm_1.BpasiAttemptedScoringInnings = ballsPerAttemptedScoringInning1T.Item2;
+            PlayerVm_2.BpasiAttemptedScoringInnings = ballsPerAttemptedScoringInning2T.Item2;
             var ppasi1T = CalculatePpasi(PlayerPositionTag.ONE);
             var ppasi2T = CalculatePpasi(PlayerPositionTag.TWO);
             PlayerVm_1.PointsPerAttemptedScoringInning = ppasi1T.Item1;

@@ -88,7 +88,6 @@ namespace FourteenOneEngine
         // Balls Per Inning – total balls made for the player divide by the number of innings;
         private System.Tuple<double,int> CalculateBpi(PlayerPositionTag pl)
         {
-            var evts = AllRackEvents;
             // Filter out events that count as innings increments
             List<RackEvent> eventsByPlayer = AllRackEventsByPlayer(pl);
 
@@ -139,7 +138,6 @@ namespace FourteenOneEngine
         // Points per Inning – points made for the player divided by the number of innings played;
         private System.Tuple<double,int> CalculatePpi(PlayerPositionTag pl)
         {
-            var evts = AllRackEvents;
             // Filter out events that count as innings increments
             List<RackEvent> eventsByPlayer = AllRackEventsByPlayer(pl);
 
@@ -196,7 +194,6 @@ namespace FourteenOneEngine
         // Balls per Safety Ball Attempts and Innings; For this indicator apply the same numerator counting rules as BPI.
         private System.Tuple<double,int> CalculateBpasi(PlayerPositionTag pl)
         {
-            var evts = AllRackEvents;
             // Filter out events that count as innings increments
             List<RackEvent> eventsByPlayer = AllRackEventsByPlayer(pl);
 
@@ -249,7 +246,6 @@ namespace FourteenOneEngine
 
         private System.Tuple<double,int> CalculatePpasi(PlayerPositionTag pl)
         {
-            var evts = AllRackEvents;
             // Filter out events that count as innings increments
             List<RackEvent> eventsByPlayer = AllRackEventsByPlayer(pl);
 
@@ -310,12 +306,11 @@ namespace FourteenOneEngine
         {
             var opp = pl == PlayerPositionTag.ONE ?
                 PlayerPositionTag.TWO : PlayerPositionTag.ONE;
-            var foulsForception = 0;
+            var countedAttempts = 0;
             var successes = 0;
 
             List<RackEvent> eventsByBothPlayers = AllRackEventsByPlayers;
             List<RackEvent> eventsByPlayer = AllRackEventsByPlayer(pl);
-            List<RackEvent> eventsByOpponent = AllRackEventsByPlayer(opp);
 
             // A null Intent reads as the enum's default value.
             foreach (var safetyEvent in eventsByPlayer.Where(
@@ -323,25 +318,21 @@ namespace FourteenOneEngine
             {
                 var indexInAllEventsList = eventsByBothPlayers.IndexOf(safetyEvent);
                 var indexInRackEventByPlayer = eventsByPlayer.IndexOf(safetyEvent);
-                var eventsByPlayerUnTilSafety = eventsByPlayer.Where((revt, i) => i < indexInRackEventByPlayer).ToList();
-                var eventsByBothUntilSafety = eventsByBothPlayers.Where((revt, i) => i < indexInAllEventsList).Where(
-                        revt => revt.Player.Value == opp)
-                    .ToList();
-                var playerFoulCount = PlayerFoulRunCount(pl, eventsByPlayerUnTilSafety);
-                var oppFoulCount = PlayerFoulRunCount(opp, eventsByBothUntilSafety);
+                var eventsByPlayerUntilSafety = eventsByPlayer.Where((revt, i) => i < indexInRackEventByPlayer).ToList();
+                var playerFoulCount = PlayerFoulRunCount(pl, eventsByPlayerUntilSafety);
 
                 // If PlayerFoulRunCount over the player's earlier events is 2 or more, a safety
                 // that is not LEGAL_NO_BALL counts as an attempt and can never count as a success.
                 if (playerFoulCount >= 2
                     && safetyEvent.EventType != PlayEventType.LEGAL_NO_BALL)
                 {
-                    foulsForception++;
+                    countedAttempts++;
                 }
                 else if (eventsByBothPlayers.Any(evt =>
                              eventsByBothPlayers.IndexOf(evt) > indexInAllEventsList && evt.Player.HasValue &&
                              evt.Player.Value == opp))
                 {
-                    foulsForception++; // opponent touches ball, successful defense, assuming opponent is required to shoot at least one ball after that
+                    countedAttempts++; // opponent touches ball, successful defense, assuming opponent is required to shoot at least one ball after that
                     var nextShot = eventsByBothPlayers.First(evt =>
                         eventsByBothPlayers.IndexOf(evt) > indexInAllEventsList && evt.Player.HasValue &&
                         evt.Player.Value == opp);
@@ -359,10 +350,10 @@ namespace FourteenOneEngine
             }
 
             // %forcedDefensiveShots
-            var forecedDefensiveShotsRatio = (double)successes / (double)foulsForception;
+            var forcedDefensiveShotsRatio = (double)successes / countedAttempts;
 
             // Returns the ratio, then successes, then counted attempts.
-            return Tuple.Create(forecedDefensiveShotsRatio, successes, foulsForception);
+            return Tuple.Create(forcedDefensiveShotsRatio, successes, countedAttempts);
         }
 
         private string CreateRunsString(PlayerPositionTag pl)

@@ -26,7 +26,7 @@ namespace FourteenOneEngine
 	    get 
 	    {
 		    var bt = 
-			GetScoreboardTypeWithIdenfiter(Id).
+			GetScoreboardTypeWithIdentifier(Id).
 			    GetCustomAttributes(typeof(ScoreboardClassAttribute), false)[0] as 
 			    ScoreboardClassAttribute;
 		    return (typeof(ScoreboardType).GetField(bt.BoardType.ToString())
@@ -49,7 +49,7 @@ namespace FourteenOneEngine
 	/// Identifier matches. Every such class must carry ScoreboardClassAttribute, and First throws
 	/// if none matches.
 	/// </summary>
-	public static Type GetScoreboardTypeWithIdenfiter (string identifier) {
+	public static Type GetScoreboardTypeWithIdentifier (string identifier) {
 	   var assembly = Assembly.GetExecutingAssembly();
 	    Type returnType = assembly.GetTypes().First( t => t.IsClass && t.Namespace == typeof(SplitBlocks).Namespace
 		    && t.GetInterfaces().Contains(typeof(IScoreboard))

@@ -282,7 +282,7 @@ namespace FourteenOneEngine {
 		// RenderTargetBitmap needs an explicit size, and Width or Height is NaN when the window
 		// sizes to content.
 		if (!Double.IsNaN(_scoreboardWindow.Width) && !Double.IsNaN(_scoreboardWindow.Height))
-			this._controlBoardVm.TakeScreenshoOfScoreboard(this);
+			this._controlBoardVm.TakeScreenshotOfScoreboard(this);
 	    }
         }
 
@@ -317,8 +317,8 @@ namespace FourteenOneEngine {
 			if (Directory.Exists (path)) {
 			    // At 96 DPI one pixel equals one device-independent unit, so a 400 x 120 window
 			    // gives a 400 x 120 PNG.
-			    var target = new RenderTargetBitmap((int) Convert.ToInt32(_scoreboardWindow.Width), 
-				                                 (int) Convert.ToInt32(_scoreboardWindow.Height),
+			    var target = new RenderTargetBitmap(Convert.ToInt32(_scoreboardWindow.Width), 
+				                                 Convert.ToInt32(_scoreboardWindow.Height),
 								 96d, 96d, PixelFormats.Pbgra32);
 			    target.Render(_scoreboardWindow);
 			    PngBitmapEncoder png = new PngBitmapEncoder();
@@ -369,7 +369,7 @@ namespace FourteenOneEngine {
 	// move the window to position (top, left) before showing it
 	public void LaunchWindow(double? top, double? left) {
 	    if (SelectedDescriptor != null) {
-		Type typeToRemove = ScoreboardDescriptor.GetScoreboardTypeWithIdenfiter(SelectedDescriptor.Id);
+		Type typeToRemove = ScoreboardDescriptor.GetScoreboardTypeWithIdentifier(SelectedDescriptor.Id);
 		// The resolved class must derive from Window, implement IScoreboard and have a
 		// parameterless constructor.
 		_scoreboardWindow = (Window) Activator.CreateInstance(typeToRemove);
