@@ -59,7 +59,7 @@ namespace FourteenOneEngine
 
         private ConcurrentDictionary<string, InterestInfo> _discoveryInfoDict;
 
-        private Thread _interestAdvertiserTread;
+        private Thread _interestAdvertiserThread;
 
         private Thread _discoveryInfoListenerThread;
 
@@ -108,32 +108,32 @@ namespace FourteenOneEngine
 
         public LocalAreaNetworkMessaging()
         {
-            System.Diagnostics.Trace.WriteLine(string.Format("LocalAreaNetworkMessaging.CTOR: started"));
+            System.Diagnostics.Trace.WriteLine("LocalAreaNetworkMessaging.CTOR: started");
             
             _mainDispatcher = Dispatcher.CurrentDispatcher;
 
             _binSerializer = new BinarySerializer();
             _discoveryInfoDict = new ConcurrentDictionary<string, InterestInfo>();
 
-            System.Diagnostics.Trace.WriteLine(string.Format("LocalAreaNetworkMessaging.CTOR: Creating interest advertising thread"));
+            System.Diagnostics.Trace.WriteLine("LocalAreaNetworkMessaging.CTOR: Creating interest advertising thread");
             // Interest advertising thread
-            _interestAdvertiserTread = new Thread(RunInterestAdvertising);
-            _interestAdvertiserTread.IsBackground = true;
-            _interestAdvertiserTread.Start();
+            _interestAdvertiserThread = new Thread(RunInterestAdvertising);
+            _interestAdvertiserThread.IsBackground = true;
+            _interestAdvertiserThread.Start();
 
-            System.Diagnostics.Trace.WriteLine(string.Format("LocalAreaNetworkMessaging.CTOR: Creating discovery thread"));
+            System.Diagnostics.Trace.WriteLine("LocalAreaNetworkMessaging.CTOR: Creating discovery thread");
             // Discovery listening thread
             _discoveryInfoListenerThread = new Thread(RunDiscovery);
             _discoveryInfoListenerThread.IsBackground = true;
             _discoveryInfoListenerThread.Start();
 
-            System.Diagnostics.Trace.WriteLine(string.Format("LocalAreaNetworkMessaging.CTOR: Match state listener thread"));
+            System.Diagnostics.Trace.WriteLine("LocalAreaNetworkMessaging.CTOR: Match state listener thread");
             // Match state listening thread
             _matchStateListenerThread = new Thread(RunMatchStateListener);
             _matchStateListenerThread.IsBackground = true;
             _matchStateListenerThread.Start();
 
-            System.Diagnostics.Trace.WriteLine(string.Format("LocalAreaNetworkMessaging.CTOR: ended"));
+            System.Diagnostics.Trace.WriteLine("LocalAreaNetworkMessaging.CTOR: ended");
         }
 
         /// <summary>
@@ -143,7 +143,7 @@ namespace FourteenOneEngine
         {
             InterestAdvertisingTurnedOn?.Invoke();
             _doAdvertiseInterest = true;
-            System.Diagnostics.Trace.WriteLine(string.Format("LocalAreaNetworkMessaging.StartAdvertisingInterest: Interest advertising turned on"));
+            System.Diagnostics.Trace.WriteLine("LocalAreaNetworkMessaging.StartAdvertisingInterest: Interest advertising turned on");
         }
 
         /// <summary>
@@ -153,7 +153,7 @@ namespace FourteenOneEngine
         {
             InterestAdvertisingTurnedOff?.Invoke();
             _doAdvertiseInterest = false;
-            System.Diagnostics.Trace.WriteLine(string.Format("LocalAreaNetworkMessaging.StopAdvertisingInterest: Interest advertising turned off"));
+            System.Diagnostics.Trace.WriteLine("LocalAreaNetworkMessaging.StopAdvertisingInterest: Interest advertising turned off");
             AdvertiseEndOfInterest();
         }
 
@@ -249,7 +249,7 @@ namespace FourteenOneEngine
         {
             DiscoveryTurnedOn?.Invoke();
             _doDiscover = true;
-            System.Diagnostics.Trace.WriteLine(string.Format("LocalAreaNetworkMessaging.StartDiscovery: Discovery turned on"));
+            System.Diagnostics.Trace.WriteLine("LocalAreaNetworkMessaging.StartDiscovery: Discovery turned on");
         }
 
         /// <summary>
@@ -259,7 +259,7 @@ namespace FourteenOneEngine
         {
             DiscoveryTurnedOff?.Invoke();
             _doDiscover = false;
-            System.Diagnostics.Trace.WriteLine(string.Format("LocalAreaNetworkMessaging.EndDiscovery: Discovery turned off"));
+            System.Diagnostics.Trace.WriteLine("LocalAreaNetworkMessaging.EndDiscovery: Discovery turned off");
         }
 
         private void RunDiscovery()
@@ -383,7 +383,7 @@ namespace FourteenOneEngine
         }
 
         /// <summary>
-        /// Confiures us to receive matche states from other clients
+        /// Configures us to receive match states from other clients
         /// </summary>
         public void RunMatchStateListener()
         {
