@@ -810,7 +810,7 @@ namespace FourteenOneEngine
             sb.AppendLine($"================================================================================");
 
             Clipboard.SetText(sb.ToString());
-            MessageBox.Show("Current game data copied to clipboard.", "Fourteen-One Engine", MessageBoxButton.OK, MessageBoxImage.Information);
+            MessageBox.Show("Current game data copied to clipboard.", App.APP_NAME, MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
 
@@ -870,7 +870,7 @@ namespace FourteenOneEngine
             }
 
             Clipboard.SetText(string.Format(wikiTemplate, paramsForTemplate.ToArray()));
-            MessageBox.Show("Current game summary in wikipedia format copied to clipboard.", "Fourteen-One Engine", MessageBoxButton.OK, MessageBoxImage.Information);
+            MessageBox.Show("Current game summary in wikipedia format copied to clipboard.", App.APP_NAME, MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
 

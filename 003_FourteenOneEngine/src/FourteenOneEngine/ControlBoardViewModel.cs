@@ -389,7 +389,7 @@ namespace FourteenOneEngine
                 // false.
                 return HasElements ?
                             AllMatchElements.First() is MatchElements.MatchStart
-                          : false; ;
+                          : false;
             }
         }
 
@@ -401,7 +401,7 @@ namespace FourteenOneEngine
                 // this false again.
                 return HasElements ?
                             AllMatchElements.Last() is MatchElements.Conclusion
-                          : false; ;
+                          : false;
             }
         }
 

@@ -34,7 +34,7 @@ namespace FourteenOneEngine {
 	private string _selectedThemeName;
 	private int _selectedOpacity;
 	private bool _supportsOpacity;
-	private string _screenshotFilename;
+	private string _screenshotFilePath;
 	private bool _screenshotEnabled;
 
 	// This ControlBoardView uses this event to handle removal requests forwarded 
@@ -126,12 +126,12 @@ namespace FourteenOneEngine {
 	}
 
 	public string ScreenshotFilePath {
-	    get { return _screenshotFilename; }
+	    get { return _screenshotFilePath; }
 	    set
 	    {
-		if (_screenshotFilename != value)
+		if (_screenshotFilePath != value)
 		{
-		    _screenshotFilename = value;
+		    _screenshotFilePath = value;
 		    OnPropertyChanged("ScreenshotFilePath");
 		}
 	    }
@@ -369,10 +369,10 @@ namespace FourteenOneEngine {
 	// move the window to position (top, left) before showing it
 	public void LaunchWindow(double? top, double? left) {
 	    if (SelectedDescriptor != null) {
-		Type typeToRemove = ScoreboardDescriptor.GetScoreboardTypeWithIdentifier(SelectedDescriptor.Id);
+		Type boardWindowType = ScoreboardDescriptor.GetScoreboardTypeWithIdentifier(SelectedDescriptor.Id);
 		// The resolved class must derive from Window, implement IScoreboard and have a
 		// parameterless constructor.
-		_scoreboardWindow = (Window) Activator.CreateInstance(typeToRemove);
+		_scoreboardWindow = (Window) Activator.CreateInstance(boardWindowType);
 		// Bindings on the board read match data from the control board view model.
 		_scoreboardWindow.DataContext = _controlBoardVm;
 		((IScoreboard) _scoreboardWindow).ScreenshotUpdateRequested += TakeScreenshotIfEnabled;
