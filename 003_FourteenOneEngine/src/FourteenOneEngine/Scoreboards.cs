@@ -39,39 +39,39 @@ namespace FourteenOneEngine
 
             // Each listed type must declare ScoreboardClassAttribute on itself, because inherit is
             // false. Otherwise indexing [0] throws and construction fails.
-            ScoreboardClassAttribute identifier = (ScoreboardClassAttribute)typeof(PresentationScreen141Ball).GetCustomAttributes(typeof(ScoreboardClassAttribute), false)[0];
+            ScoreboardClassAttribute classAttribute = (ScoreboardClassAttribute)typeof(PresentationScreen141Ball).GetCustomAttributes(typeof(ScoreboardClassAttribute), false)[0];
             // After the identifier come the display name, the key, then three display option
             // flags.
-            AllScoreboards.Add(new ScoreboardDescriptor(identifier.Identifier, "Presentation round logo", "PresentationRoundLogo", true, false, true));
+            AllScoreboards.Add(new ScoreboardDescriptor(classAttribute.Identifier, "Presentation round logo", "PresentationRoundLogo", true, false, true));
             
-            identifier = (ScoreboardClassAttribute)typeof(SplitBlocks).GetCustomAttributes(typeof(ScoreboardClassAttribute), false)[0];
-            AllScoreboards.Add(new ScoreboardDescriptor(identifier.Identifier, "Symetric corners", "SymetricCorners", true, false, true));
+            classAttribute = (ScoreboardClassAttribute)typeof(SplitBlocks).GetCustomAttributes(typeof(ScoreboardClassAttribute), false)[0];
+            AllScoreboards.Add(new ScoreboardDescriptor(classAttribute.Identifier, "Symetric corners", "SymetricCorners", true, false, true));
 
-            identifier = (ScoreboardClassAttribute)typeof(FullInfoBar).GetCustomAttributes(typeof(ScoreboardClassAttribute), false)[0];
-            AllScoreboards.Add(new ScoreboardDescriptor(identifier.Identifier, "Full symetric horizontal bar", "FullSymetricHorizontalBar", true, false, true));
+            classAttribute = (ScoreboardClassAttribute)typeof(FullInfoBar).GetCustomAttributes(typeof(ScoreboardClassAttribute), false)[0];
+            AllScoreboards.Add(new ScoreboardDescriptor(classAttribute.Identifier, "Full symetric horizontal bar", "FullSymetricHorizontalBar", true, false, true));
             
-            identifier = (ScoreboardClassAttribute)typeof(JaggedCorners).GetCustomAttributes(typeof(ScoreboardClassAttribute), false)[0];
-            AllScoreboards.Add(new ScoreboardDescriptor(identifier.Identifier, "Jagged symetric corners", "JaggedSymetricCorners", true, false, true));
+            classAttribute = (ScoreboardClassAttribute)typeof(JaggedCorners).GetCustomAttributes(typeof(ScoreboardClassAttribute), false)[0];
+            AllScoreboards.Add(new ScoreboardDescriptor(classAttribute.Identifier, "Jagged symetric corners", "JaggedSymetricCorners", true, false, true));
             
-            identifier = (ScoreboardClassAttribute)typeof(BlockBare).GetCustomAttributes(typeof(ScoreboardClassAttribute), false)[0];
-            AllScoreboards.Add(new ScoreboardDescriptor(identifier.Identifier, "Compact stacked", "CompactStacked", false, false, false));
+            classAttribute = (ScoreboardClassAttribute)typeof(BlockBare).GetCustomAttributes(typeof(ScoreboardClassAttribute), false)[0];
+            AllScoreboards.Add(new ScoreboardDescriptor(classAttribute.Identifier, "Compact stacked", "CompactStacked", false, false, false));
             
-            identifier = (ScoreboardClassAttribute)typeof(LineBare).GetCustomAttributes(typeof(ScoreboardClassAttribute), false)[0];
-            AllScoreboards.Add(new ScoreboardDescriptor(identifier.Identifier, "Compact horizontal", "CompactHorizontal", false, false, false));
+            classAttribute = (ScoreboardClassAttribute)typeof(LineBare).GetCustomAttributes(typeof(ScoreboardClassAttribute), false)[0];
+            AllScoreboards.Add(new ScoreboardDescriptor(classAttribute.Identifier, "Compact horizontal", "CompactHorizontal", false, false, false));
             
-            identifier = (ScoreboardClassAttribute)typeof(SplitBlocksRackByRack).GetCustomAttributes(typeof(ScoreboardClassAttribute), false)[0];
-            AllScoreboards.Add(new ScoreboardDescriptor(identifier.Identifier, "Symetric corners - Rack by rack", "SymetricCornersRackByRack", true, false, true));
+            classAttribute = (ScoreboardClassAttribute)typeof(SplitBlocksRackByRack).GetCustomAttributes(typeof(ScoreboardClassAttribute), false)[0];
+            AllScoreboards.Add(new ScoreboardDescriptor(classAttribute.Identifier, "Symetric corners - Rack by rack", "SymetricCornersRackByRack", true, false, true));
 
-            identifier = (ScoreboardClassAttribute)typeof(JaggedCornersRackByRack).GetCustomAttributes(typeof(ScoreboardClassAttribute), false)[0];
-            AllScoreboards.Add(new ScoreboardDescriptor(identifier.Identifier, "Jagged symetric corners - Rack by rack", "JaggedSymetricCornersRackByRack", true, false, true));
+            classAttribute = (ScoreboardClassAttribute)typeof(JaggedCornersRackByRack).GetCustomAttributes(typeof(ScoreboardClassAttribute), false)[0];
+            AllScoreboards.Add(new ScoreboardDescriptor(classAttribute.Identifier, "Jagged symetric corners - Rack by rack", "JaggedSymetricCornersRackByRack", true, false, true));
             
-            identifier = (ScoreboardClassAttribute)typeof(OverlayStats).GetCustomAttributes(typeof(ScoreboardClassAttribute), false)[0];
-            AllScoreboards.Add(new ScoreboardDescriptor(identifier.Identifier, "Overlay stats", "OverlayStats", false, false, true));
+            classAttribute = (ScoreboardClassAttribute)typeof(OverlayStats).GetCustomAttributes(typeof(ScoreboardClassAttribute), false)[0];
+            AllScoreboards.Add(new ScoreboardDescriptor(classAttribute.Identifier, "Overlay stats", "OverlayStats", false, false, true));
             
             // Full screen
-            identifier = (ScoreboardClassAttribute)typeof(FullScreenBoard).GetCustomAttributes(typeof(ScoreboardClassAttribute), false)[0];
+            classAttribute = (ScoreboardClassAttribute)typeof(FullScreenBoard).GetCustomAttributes(typeof(ScoreboardClassAttribute), false)[0];
             // This is the only entry that passes true as the second flag.
-            AllScoreboards.Add(new ScoreboardDescriptor(identifier.Identifier, "Full screen", "FullScreen", true,true,false));
+            AllScoreboards.Add(new ScoreboardDescriptor(classAttribute.Identifier, "Full screen", "FullScreen", true,true,false));
         }
     }
 }

@@ -52,11 +52,11 @@ namespace FourteenOneEngine.Resources
                             // Strips the extension at the last dot, then the prefix length, so
                             // "exporttemplates/report.html" becomes "report". A key with no dot
                             // makes LastIndexOf return -1 and Substring throw.
-                            var chopped = ((string)entry.Key).Substring(0,((string)entry.Key).LastIndexOf('.')).Substring(RESOURCE_NAME_PREFIX.Length);
-                            var val = streamReader.ReadToEnd();
+                            var templateName = ((string)entry.Key).Substring(0,((string)entry.Key).LastIndexOf('.')).Substring(RESOURCE_NAME_PREFIX.Length);
+                            var templateContents = streamReader.ReadToEnd();
                             // Add throws on a duplicate name, so two templates differing only in
                             // extension cannot both load.
-                            dict.Add(chopped, val);
+                            dict.Add(templateName, templateContents);
                         }
                     }
                 }
