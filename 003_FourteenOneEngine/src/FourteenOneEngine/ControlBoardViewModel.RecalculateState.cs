@@ -176,8 +176,8 @@ namespace FourteenOneEngine
                     var lastEventP1DeltaScoreOverWhole = lastEvent.EventType == PlayEventType.IN_RACK_ADJUSTMENT ? (int?)lastEvent.ScoreChangeParam.ForPlayer1 : null;
                     var lastEventP2DeltaScoreOverWhole = lastEvent.EventType == PlayEventType.IN_RACK_ADJUSTMENT ? (int?)lastEvent.ScoreChangeParam.ForPlayer2 : null;
                     var lastEventDescription = lastEvent.EventType == PlayEventType.IN_RACK_ADJUSTMENT ? lastEvent.Explanation : null;
-                    var aCountIndex = AllMatchElements.Count(e => e is Rack);
-                    var rackIndex = aCountIndex + 1;
+                    var rackElementCount = AllMatchElements.Count(e => e is Rack);
+                    var rackIndex = rackElementCount + 1;
                     // Play-event format strings take 11 arguments: intent and shot time at {7} and
                     // {8}, rack numbers at {9} and {10}. Meta format strings take only 9, with
                     // rack numbers at {7} and {8}. String.Format throws FormatException if a
@@ -187,17 +187,17 @@ namespace FourteenOneEngine
                      String.Format(EventTypesData.Instance.PlayEventTypeToDescFormatStringDict[lastEvent.EventType],
                              totalEvents, GetPlayerName(lastEvent.Player), PlayerVm_1.Name, PlayerVm_2.Name,
                              lastEventP1DeltaScoreOverWhole, lastEventP2DeltaScoreOverWhole, lastEventDescription,
-                             lastEvent.Intent, lastEvent.EventTimeSpan, aCountIndex, rackIndex);
+                             lastEvent.Intent, lastEvent.EventTimeSpan, rackElementCount, rackIndex);
                 }
                 else
                 {
                     // With no events yet in the current rack, the description falls back to the
                     // meta RACK format, and only the event count and rack numbers are filled.
-                    var aCountIndex = AllMatchElements.Count(e => e is Rack);
-                    var rackIndex = aCountIndex - 1;
-                    // Here rackIndex is passed before aCountIndex, the reverse of the other meta
+                    var rackElementCount = AllMatchElements.Count(e => e is Rack);
+                    var rackIndex = rackElementCount - 1;
+                    // Here rackIndex is passed before rackElementCount, the reverse of the other meta
                     // call below.
-                    LastEventDescription = String.Format(EventTypesData.Instance.MetaPlayTypeToDescFormatStringDict[MetaPlayEventType.RACK], totalEvents, null, null, null, null, null, null, rackIndex, aCountIndex);
+                    LastEventDescription = String.Format(EventTypesData.Instance.MetaPlayTypeToDescFormatStringDict[MetaPlayEventType.RACK], totalEvents, null, null, null, null, null, null, rackIndex, rackElementCount);
                 }
             }
             else
@@ -210,14 +210,14 @@ namespace FourteenOneEngine
                     var lastEventP1DeltaScoreOverWhole = (lastElement is Adjustment) ? (int?)lastElement.GetScoreChange().ForPlayer1 : null;
                     var lastEventP2DeltaScoreOverWhole = (lastElement is Adjustment) ? (int?)lastElement.GetScoreChange().ForPlayer2 : null;
                     var lastEventDescription = (lastElement is Adjustment) ? (lastElement as Adjustment).Explanation : null;
-                    var aCountIndex = AllMatchElements.Count(e => e is Rack);
-                    var rackIndex = aCountIndex + 1;
+                    var rackElementCount = AllMatchElements.Count(e => e is Rack);
+                    var rackIndex = rackElementCount + 1;
                     LastEventDescription = String.Format(EventTypesData.Instance.MetaPlayTypeToDescFormatStringDict[lastElement.GetMetaPlayEventType()],
                         totalEvents,
                         GetPlayerName(lastElement.GetAssociatedPlayer()),
                         PlayerVm_1.Name, PlayerVm_2.Name, 
                         lastEventP1DeltaScoreOverWhole, lastEventP2DeltaScoreOverWhole, lastEventDescription,
-                        aCountIndex, rackIndex);
+                        rackElementCount, rackIndex);
 
                 }
                 else
@@ -234,15 +234,15 @@ namespace FourteenOneEngine
                     var upcomingEventP1DeltaScoreOverWhole = upcomingEvent.EventType == PlayEventType.IN_RACK_ADJUSTMENT ? (int?)upcomingEvent.ScoreChangeParam.ForPlayer1 : null;
                     var upcomingEventP2DeltaScoreOverWhole = upcomingEvent.EventType == PlayEventType.IN_RACK_ADJUSTMENT ? (int?)upcomingEvent.ScoreChangeParam.ForPlayer2 : null;
                     var upcomingEventDescription = upcomingEvent.EventType == PlayEventType.IN_RACK_ADJUSTMENT ? upcomingEvent.Explanation : null;
-                    var aCountIndex = AllMatchElements.Count(e => e is Rack);
-                    var rackIndex = aCountIndex + 1;
+                    var rackElementCount = AllMatchElements.Count(e => e is Rack);
+                    var rackIndex = rackElementCount + 1;
                     // Numbered totalEvents + 1 because the redo-stack top is the event that would
                     // come next.
                     NextEventDescription =
                          String.Format(EventTypesData.Instance.PlayEventTypeToDescFormatStringDict[upcomingEvent.EventType],
                              totalEvents + 1, GetPlayerName(upcomingEvent.Player), PlayerVm_1.Name, PlayerVm_2.Name,
                              upcomingEventP1DeltaScoreOverWhole, upcomingEventP2DeltaScoreOverWhole, upcomingEventDescription,
-                             upcomingEvent.Intent, upcomingEvent.EventTimeSpan, aCountIndex, rackIndex);
+                             upcomingEvent.Intent, upcomingEvent.EventTimeSpan, rackElementCount, rackIndex);
                     // This runs on every recalculation while a rack event waits to be redone, so
                     // the shot timer is re-seeded from that event's recorded time. A pending match
                     // element instead resets the timer plainly.
@@ -256,8 +256,8 @@ namespace FourteenOneEngine
                     var upcomingEventP1DeltaScoreOverWhole = (upcomingElement is Adjustment) ? (int?)upcomingElement.GetScoreChange().ForPlayer1 : null;
                     var upcomingEventP2DeltaScoreOverWhole = (upcomingElement is Adjustment) ? (int?)upcomingElement.GetScoreChange().ForPlayer2 : null;
                     var upcomingEventDescription = (upcomingElement is Adjustment) ? (upcomingElement as Adjustment).Explanation : null;
-                    var aCountIndex = AllMatchElements.Count(e => e is Rack);
-                    var rackIndex = aCountIndex + 1;
+                    var rackElementCount = AllMatchElements.Count(e => e is Rack);
+                    var rackIndex = rackElementCount + 1;
 
                     NextEventDescription = 
                         String.Format(EventTypesData.Instance.MetaPlayTypeToDescFormatStringDict[upcomingElement.GetMetaPlayEventType()],
@@ -265,7 +265,7 @@ namespace FourteenOneEngine
                         GetPlayerName(upcomingElement.GetAssociatedPlayer()),
                         PlayerVm_1.Name, PlayerVm_2.Name,
                         upcomingEventP1DeltaScoreOverWhole, upcomingEventP2DeltaScoreOverWhole, upcomingEventDescription,
-                        aCountIndex, rackIndex);
+                        rackElementCount, rackIndex);
 
                     _shotTimer.Reset();
                 }
