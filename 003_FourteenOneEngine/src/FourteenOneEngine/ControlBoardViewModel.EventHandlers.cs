@@ -20,17 +20,17 @@ namespace FourteenOneEngine
 
      private void ObserveRemoteMatchCmdExecute()
      {
-        MessageBoxResult sd = MessageBoxResult.OK;
+        MessageBoxResult answer = MessageBoxResult.OK;
         // The warning appears only when nothing is being observed yet, at least one rack is
-        // complete and there is unsaved data. In every other case sd stays OK and observation
+        // complete and there is unsaved data. In every other case answer stays OK and observation
         // starts without asking. Cancel is the default button.
         if ((ObservedMatch == null) && (CompletedRacks > 0) && (HasUnsavedMatchData))
         {
-           sd = MessageBox.Show("The current match contains unsaved data. If you start observing " +
+           answer = MessageBox.Show("The current match contains unsaved data. If you start observing " +
            "another match now, this data will be lost. Are you sure you want to proceed?", "Unsaved data", MessageBoxButton.OKCancel, MessageBoxImage.Warning, MessageBoxResult.Cancel);
         }
 
-        if (sd == MessageBoxResult.OK)
+        if (answer == MessageBoxResult.OK)
         {        
            // Assigning ObservedMatch triggers its branch in ControlBoardViewModel_PropertyChanged.
            // That branch marks the entry as observed and loads its last received state into this
