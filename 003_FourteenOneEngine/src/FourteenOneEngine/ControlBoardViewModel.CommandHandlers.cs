@@ -545,7 +545,7 @@ namespace FourteenOneEngine
             {
                 AddExtension = true,
                 InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\FourteenOneEngine",
-                DefaultExt = ".dat",
+                DefaultExt = "." + PersistenceManager.EXTENSION_SAVED_MATCH_STATE,
                 FileName = proposedFileName,
                 Filter = "Match state files (*.dat)|*.dat|All files (*.*)|*.*",
             };
@@ -589,7 +589,7 @@ namespace FourteenOneEngine
                 {
                     AddExtension = true,
                     InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\FourteenOneEngine",
-                    DefaultExt = ".dat",
+                    DefaultExt = "." + PersistenceManager.EXTENSION_SAVED_MATCH_STATE,
                     FileName = string.Empty,
                     Filter = "Match state files (*.dat)|*.dat|All files (*.*)|*.*",
                 };
@@ -1048,7 +1048,7 @@ namespace FourteenOneEngine
             ScoreboardViewModel newScoreboardVm = new ScoreboardViewModel(this);
             // The removal handler is attached before the scoreboard is listed, so it can ask to be
             // removed from the start.
-            newScoreboardVm.RemovalRequested += ScoreboardDescriptorViewModel_RemovalRequested;
+            newScoreboardVm.RemovalRequested += ScoreboardViewModel_RemovalRequested;
             ScoreboardVms.Add(newScoreboardVm);
         }
 

@@ -462,7 +462,7 @@ namespace FourteenOneEngine
          }
       }
 
-      private void ScoreboardDescriptorViewModel_RemovalRequested(ScoreboardViewModel sbvm)
+      private void ScoreboardViewModel_RemovalRequested(ScoreboardViewModel sbvm)
       {
          ScoreboardVms.Remove(sbvm);
       }

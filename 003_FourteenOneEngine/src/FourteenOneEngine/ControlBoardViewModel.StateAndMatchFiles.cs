@@ -82,20 +82,20 @@ namespace FourteenOneEngine
             // the descriptor preserves them; otherwise they are null, and the window keeps its own
             // size on restore.
             st.Scoreboards = ScoreboardVms
-                .Where(sbd => sbd.ScoreboardWindow != null)
-                .Select(sbd =>
+                .Where(sbvm => sbvm.ScoreboardWindow != null)
+                .Select(sbvm =>
                 {
                     var sbs = new ScoreboardState()
                     {
-                        Identifier = sbd.SelectedDescriptor.Id,
-                        Top = sbd.ScoreboardWindow.Top,
-                        Left = sbd.ScoreboardWindow.Left,
-                        ThemeName = sbd.SelectedThemeName,
-                        Opacity = sbd.SelectedOpacity,
-                        ScreenshotFilePath = sbd.ScreenshotFilePath,
-                        DoSaveScreenshot = sbd.ScreenshotEnabled,
-                        Width = sbd.SelectedDescriptor.PreserveWidth ? sbd.ScoreboardWindow.Width : (double?)null,
-                        Height = sbd.SelectedDescriptor.PreserveHeight ? sbd.ScoreboardWindow.Height : (double?)null
+                        Identifier = sbvm.SelectedDescriptor.Id,
+                        Top = sbvm.ScoreboardWindow.Top,
+                        Left = sbvm.ScoreboardWindow.Left,
+                        ThemeName = sbvm.SelectedThemeName,
+                        Opacity = sbvm.SelectedOpacity,
+                        ScreenshotFilePath = sbvm.ScreenshotFilePath,
+                        DoSaveScreenshot = sbvm.ScreenshotEnabled,
+                        Width = sbvm.SelectedDescriptor.PreserveWidth ? sbvm.ScoreboardWindow.Width : (double?)null,
+                        Height = sbvm.SelectedDescriptor.PreserveHeight ? sbvm.ScoreboardWindow.Height : (double?)null
                     };
                     return sbs;
                 })
@@ -195,7 +195,7 @@ namespace FourteenOneEngine
             foreach (var sbState in loadedState.Scoreboards)
             {
                 var sbvm = new ScoreboardViewModel(this);
-                sbvm.RemovalRequested += ScoreboardDescriptorViewModel_RemovalRequested;
+                sbvm.RemovalRequested += ScoreboardViewModel_RemovalRequested;
                 if (sbvm.Descriptors.Any(k => k.Id == sbState.Identifier))
                 {
                     sbvm.SelectedDescriptor = sbvm.Descriptors.First(k => k.Id == sbState.Identifier);
@@ -231,7 +231,7 @@ namespace FourteenOneEngine
             // The escaped h, m and s are literal letters, so 14:05:09 becomes 14h05m09s. Two saves
             // within the same second produce the same name.
             var fname = $"{PlayerVm_1.Name}_{PlayerVm_2.Name}_autosave_{DateTime.Now:yyyy-MM-dd_HH\\hmm\\mss\\s}".ToValidFilename().RemoveSpaces();
-            string filepath = $"{path}\\{fname}.dat";
+            string filepath = $"{path}\\{fname}.{PersistenceManager.EXTENSION_SAVED_MATCH_STATE}";
             SaveMatch(filepath);
         }
         /// <summary>
