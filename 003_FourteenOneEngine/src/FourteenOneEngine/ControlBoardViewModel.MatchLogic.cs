@@ -85,17 +85,13 @@ namespace FourteenOneEngine
             {
                 if (IsInRack)
                 {
+                    CurrentRack.AddEvent(redoRackEvent);
                     // Only the RACK_ENDS event that NextRackCmdExecute recorded opens a new rack.
                     if (redoRackEvent.EventType == PlayEventType.RACK_ENDS)
                     {
-                        CurrentRack.AddEvent(redoRackEvent);
                         // The new Rack is numbered one past the count of existing Racks, so with
                         // two racks already present it gets 3.
                         _matchElements.Push(new Rack(AllMatchElements.Where(me => me is Rack).Count() + 1));
-                    }
-                    else
-                    {
-                        CurrentRack.AddEvent(redoRackEvent);
                     }
                 }
             }
