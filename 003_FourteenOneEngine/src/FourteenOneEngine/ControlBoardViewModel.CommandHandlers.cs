@@ -176,9 +176,10 @@ namespace FourteenOneEngine
 
         /// <summary>
         /// The first rack follows the breakshot decision; each next one follows the end of the
-        /// rack before it, until a player reaches the target.
+        /// rack before it, until a player reaches the target. A rack-by-rack match opens no rack:
+        /// there Commit rack records each rack.
         /// </summary>
-        private bool NextRackCmdCanExecute(object parameter) => IsOutOfNormalRackAction && !OnePlayerHasEnoughPoints();
+        private bool NextRackCmdCanExecute(object parameter) => InputMode != MatchControlsMode.RackByRack && IsOutOfNormalRackAction && !OnePlayerHasEnoughPoints();
 
 
         private void NextRackCmdExecute()
